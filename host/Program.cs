@@ -38,11 +38,9 @@ static class Program
         return 0;
     }
 
-    /// <summary>Creates the game's start object, when this build has one.</summary>
     static void Start()
     {
-        var boot = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("GameStart")).FirstOrDefault(t => t != null);
-        if (boot != null) new GameObject("GameStart").AddComponent(boot);
+        new GameObject("GameStart").AddComponent<GameStart>();
     }
 
     static bool Run(string[] p)

@@ -14,7 +14,7 @@ public class TTDynamicData {
     
     static Dictionary<string, JObject> _dynamicData;
     static bool _remoteConfigurationEnabled;
-    static Logger _logger;
+    static RenmeTec.Logger _logger;
     
     public delegate void DataDownloadHandler(Dictionary<string, JObject> friendlyDictionary);
     public static event DataDownloadHandler OnDataDownloaded;
@@ -26,7 +26,7 @@ public class TTDynamicData {
     }
     
     public static void Initialize() {
-        _logger = new Logger("TTDynamicData");
+        _logger = new RenmeTec.Logger("TTDynamicData");
         _remoteConfigurationEnabled = true;
         GetDynamicData();
     }

@@ -94,8 +94,14 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
         public static string version { get { return "1.0"; } }
-        /// <summary>Settable in the stand-in: the device's language and connectivity.</summary>
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        /// <summary>Settable in the stand-in: the device's language (at first the machine's) and connectivity.</summary>
+        public static SystemLanguage systemLanguage { get; set; } = MachineLanguage();
+        static SystemLanguage MachineLanguage()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentUICulture;
+            while (!culture.Parent.Equals(System.Globalization.CultureInfo.InvariantCulture) && !culture.Equals(System.Globalization.CultureInfo.InvariantCulture)) culture = culture.Parent;
+            return Enum.TryParse(culture.EnglishName, out SystemLanguage language) ? language : SystemLanguage.English;
+        }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         /// <summary>Stand-in only: what OpenURL was asked to open, and whether Quit was called.</summary>

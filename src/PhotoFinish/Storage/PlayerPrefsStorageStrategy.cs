@@ -74,11 +74,11 @@ namespace PhotoFinish.Storage
       // PlayerPrefs, where a missing key gives 0.
       if (!CryptoPlayerPrefs.HasKey("cash"))
       {
-        record.user.cash = PlayerPrefs.GetInt("cash");  
+        record.user.cash = (uint)PlayerPrefs.GetInt("cash");  
       }
       else
       {
-        record.user.cash = CryptoPlayerPrefs.GetInt("cash");
+        record.user.cash = (uint)CryptoPlayerPrefs.GetInt("cash");
       }
       
       //Check for the key in the encrypted system, and otherwise fall back to the old system with its default value

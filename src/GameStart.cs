@@ -1,0 +1,32 @@
+using UnityEngine;
+using PhotoFinish.Storage;
+
+/// <summary>
+/// The game's start: creates the managers the scene holds, then loads localization, the remote data
+/// and the saved game.
+/// </summary>
+public class GameStart : MonoBehaviour {
+	void Awake() {
+		DontDestroyOnLoad(gameObject);
+
+		TextAssetManager texts = gameObject.AddComponent<TextAssetManager>();
+		texts.MISSION_DATA = Resources.Load<TextAsset>("Data/Missions");
+		texts.UPGRADE_DATA = Resources.Load<TextAsset>("Data/Upgrades");
+		texts.MYSTERYBOX_DATA = Resources.Load<TextAsset>("Data/MysteryBoxes");
+		gameObject.AddComponent<FontManager>();
+		gameObject.AddComponent<UserDataManager>();
+		gameObject.AddComponent<RegionDataManager>();
+		gameObject.AddComponent<UpgradeManager>();
+		gameObject.AddComponent<MysteryBoxManager>();
+		gameObject.AddComponent<ResourceManager>();
+		gameObject.AddComponent<StoreItemManager>();
+
+		iLoc.Initialize(Resources.Load<LocalizationConfig>("LocalizationConfig"));
+		TTDynamicData.Initialize();
+		PersistentData.Initialize(UserDataManager.Instance, RegionDataManager.Instance, UserHorseManager.Instance, UpgradeManager.Instance, iLoc.Instance);
+	}
+
+	void Start() {
+		TTDynamicData.LoadDynamicDataFromWeb();
+	}
+}
