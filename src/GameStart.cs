@@ -2,8 +2,8 @@ using UnityEngine;
 using PhotoFinish.Storage;
 
 /// <summary>
-/// The game's start: creates the managers the scene holds, then loads localization, the remote data
-/// and the saved game.
+/// The game's start: creates the managers the scene holds and the interface, loads localization, the
+/// remote data and the saved game, then opens the main menu.
 /// </summary>
 public class GameStart : MonoBehaviour {
 	void Awake() {
@@ -20,6 +20,8 @@ public class GameStart : MonoBehaviour {
 		gameObject.AddComponent<MysteryBoxManager>();
 		gameObject.AddComponent<ResourceManager>();
 		gameObject.AddComponent<StoreItemManager>();
+		gameObject.AddComponent<Helpers>();
+		Instantiate(Resources.Load<GameObject>("Prefabs/UIRoot")).name = "UIRoot";
 
 		iLoc.Initialize(Resources.Load<LocalizationConfig>("LocalizationConfig"));
 		TTDynamicData.Initialize();
@@ -28,5 +30,6 @@ public class GameStart : MonoBehaviour {
 
 	void Start() {
 		TTDynamicData.LoadDynamicDataFromWeb();
+		ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_MAINMENU);
 	}
 }

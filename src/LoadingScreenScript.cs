@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using TTSDK.UIComponents;
 using System.Diagnostics;
 using GameAnalyticsSDK;
 using RenmeTec;

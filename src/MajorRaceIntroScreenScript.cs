@@ -1,8 +1,5 @@
-using TTSDK;
-using TTSDK.UIElements;
 using UnityEngine;
 using DG.Tweening;
-using iLoc;
 
 /// <summary>
 /// Intro for a major or seasonal race: slides in the localized name, then the prize or a season
@@ -34,7 +31,7 @@ public class MajorRaceIntroScreenScript : MonoBehaviour {
         // Localization key is built from the viewed region and the mission index, e.g. region 2,
         // index 3 gives "t2major3_name".
         string raceNameKey = "t" + RegionDataManager.Instance.CUR_VIEWING_REGION + "major" + _ActiveMission.idx + "_name";
-        RaceLabel.text = iLoc.iLoc.T(raceNameKey);
+        RaceLabel.text = iLoc.T(raceNameKey);
 
         // Starts off screen at x -1200 and slides to -20 after a one second delay.
         RaceLabel.transform.localPosition = new Vector3(-1200.0f, RaceLabel.transform.localPosition.y, 0.0f);

@@ -81,3 +81,8 @@ public class UIButtonMessage : MonoBehaviour
         t.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
     }
 }
+
+public class UITexture : UIWidget
+{
+    public Texture mainTexture;
+}
