@@ -3,6 +3,7 @@
 // sections directly.
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace StandIn
@@ -29,6 +30,14 @@ namespace StandIn
         {
             if (!(Root[name] is JObject section)) Root[name] = section = new JObject();
             return section;
+        }
+
+        /// <summary>A settings value as plain objects: Dictionary&lt;string, object&gt;, List&lt;object&gt;, string, long, double, bool or null.</summary>
+        public static object Plain(JToken token)
+        {
+            if (token is JObject o) return o.Properties().ToDictionary(p => p.Name, p => Plain(p.Value));
+            if (token is JArray a) return a.Select(Plain).ToList();
+            return (token as JValue)?.Value;
         }
     }
 }
