@@ -5,8 +5,9 @@
 //   Name: Component, Component {"field": value, "reference": "ChildName"}
 // A name that starts with '-' is inactive. Values are JSON; a field that holds an engine object takes
 // the name of an object in the view, or a resource path for assets. A public reference field of a
-// game script that the view leaves unset gets a blank placeholder of its type: a child object named
-// after the field (or that child, when the view has one), an empty array or list, a blank asset.
+// game script that the view leaves unset gets a blank placeholder of its type: the object of that
+// name below the script's object, else a new child named after the field; an empty array or list; a
+// blank asset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -259,7 +260,7 @@ namespace UnityEngine
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(script, Activator.CreateInstance(t));
                 else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
-                    var holder = script.transform.Find(f.Name) ?? root.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.name == f.Name);
+                    var holder = script.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.name == f.Name && x != script.transform);
                     GameObject go;
                     if (holder != null) go = holder.gameObject;
                     else { go = new GameObject(f.Name, false); go.transform.AttachQuietly(script.transform); }
