@@ -54,4 +54,13 @@ public class StoreItem {
 	public string description {
 		get { return _description; }
 	}
+
+	/// <summary>The catalogue's key for this item, e.g. "CASH_A", set when the catalogue is built.</summary>
+	public string storeItemId { get; internal set; }
+
+	internal readonly System.Collections.Generic.List<TTStoreItemTag> tags = new System.Collections.Generic.List<TTStoreItemTag>();
+
+	public bool HasTag(TTStoreItemTag tag) {
+		return tags.Contains(tag);
+	}
 }

@@ -149,6 +149,31 @@ public class StoreItemManager : MonoBehaviour
 		_storeItems[PREMIUM_COLOR_B] = PremiumHorseColorItem("com.jalvenex.derbyking.premium_color_b", "BROWN PATCHES");
 		_storeItems[PREMIUM_COLOR_C] = PremiumHorseColorItem("com.jalvenex.derbyking.premium_color_c", "SPOTTED");
 		_storeItems[PREMIUM_COLOR_D] = PremiumHorseColorItem("com.jalvenex.derbyking.premium_color_d", "TIGER STRIPES");
+
+		foreach (DictionaryEntry item in _storeItems)
+		{
+			((StoreItem)item.Value).storeItemId = (string)item.Key;
+		}
+		GetStoreItemById(ENERGY_A).tags.Add(TTStoreItemTag.energy);
+		foreach (string bundle in new string[] { STARTER_A, STARTER_B, STARTER_C, SPECIAL_A, SPECIAL_B, SPECIAL_C })
+		{
+			GetStoreItemById(bundle).tags.Add(TTStoreItemTag.interstitial);
+		}
+	}
+
+	/// <summary>
+	/// The first catalogue item with the tag, in no fixed order; null when none has it.
+	/// </summary>
+	public StoreItem GetFirstStoreItemByTag(TTStoreItemTag tag)
+	{
+		foreach (DictionaryEntry item in _storeItems)
+		{
+			if (((StoreItem)item.Value).HasTag(tag))
+			{
+				return (StoreItem)item.Value;
+			}
+		}
+		return null;
 	}
 	
 	// returns a list of the product IDs for all the items
