@@ -3,6 +3,7 @@
 //   show | tap <object> | send <object> <method> [<argument>] | open <view path> | key <KeyCode>
 //   wait <seconds> | quit
 // Options: --data <folder> (where PlayerPrefs and saved files go), --settings <file> (stand-in settings).
+// A "registration" setting with a "port" starts the SDK's registration server stand-in there.
 using System;
 using System.IO;
 using System.Linq;
@@ -20,6 +21,8 @@ static class Program
             else if (args[i] == "--settings") Environment.SetEnvironmentVariable("STANDINS_SETTINGS", Path.GetFullPath(args[i + 1]));
         }
         Application.SetPersistentDataPath(data);
+        var registrationPort = (int?)StandIn.StandInSettings.Section("registration")["port"];
+        if (registrationPort != null) new StandIn.RegistrationServer(registrationPort.Value);
         Start();
         EngineLoop.Step();
 
