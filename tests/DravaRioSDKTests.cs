@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using com.adjust.sdk;
+using com.adjust.sdk.purchase;
+using DravaRio;
+using Newtonsoft.Json.Linq;
+using StandIn;
+using StandIn.Android;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class DravaRioSDKTests : EngineTest
+{
+	readonly RegistrationServer _server = new RegistrationServer();
+	readonly List<DravaRioSDK.StateChangeActions> _stateChanges = new List<DravaRioSDK.StateChangeActions>();
+
+	public DravaRioSDKTests()
+	{
+		StandInSettings.Root = new JObject
+		{
+			["web"] = new JObject { ["hosts"] = new JObject { ["registration.dravario.example"] = _server.Address } },
+			["supersonic"] = new JObject { ["video"] = true },
+			["purchasing"] = new JObject { ["prices"] = new JObject { ["horseshoes_10"] = 4.99 } },
+		};
+		DravaRioSDK.OnAppStateChange += OnStateChange;
+		DravaRioSDK.OnInAppMessageAction += OnMessageAction;
+		Relaunch();
+	}
+
+	void OnStateChange(DravaRioSDK.StateChangeActions action, DravaRioSDK.StateChangeReasons reason) { _stateChanges.Add(action); }
+	void OnMessageAction(Dictionary<string, string> parameters, string action) { }
+
+	/// <summary>A fresh player process: no objects, and the SDK's statics unset.</summary>
+	static void Relaunch()
+	{
+		EngineLoop.Reset();
+		ForgetSdk();
+	}
+
+	static void ForgetSdk()
+	{
+		typeof(DravaRioSDK).GetProperty(nameof(DravaRioSDK.Initialized)).SetValue(null, false);
+		typeof(DravaRioSDK).GetProperty(nameof(DravaRioSDK.PlayerProperties)).SetValue(null, null);
+		DravaRioSDK.SwrveInitiaized = false;
+	}
+
+	static DravaRioSDK StartSdk()
+	{
+		var sdk = DravaRioSDK.Instance;
+		sdk.Initialize();
+		Assert.True(EngineLoop.RunUntil(() => DravaRioSDK.Initialized, 15f));
+		return sdk;
+	}
+
+	public override void Dispose()
+	{
+		DravaRioSDK.OnAppStateChange -= OnStateChange;
+		DravaRioSDK.OnInAppMessageAction -= OnMessageAction;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		StandInSettings.Root = null;
+		_server.Dispose();
+		base.Dispose();
+		ForgetSdk();
+	}
+
+	[Fact]
+	public void InitializesRegistersTheDeviceAndItsCallsReachTheServices()
+	{
+		var sdk = StartSdk();
+		Assert.Equal(sdk.Tpdid, TPLocalData.Tpdid);
+		Assert.Equal(32, sdk.Tpdid.Length);
+		Assert.StartsWith("APA91", sdk.GcmRegistrationId);
+		Assert.Contains("Alert: Sandbox Mode | DravaRio SDK is currently set to sandbox mode | Ok", AndroidDevice.Told);
+		Assert.Equal("launch", Adjust.Tracked.Single().eventToken);
+
+		sdk.PlayerID = "player-1";
+		sdk.InitRewardedVideoAd("player-1");
+		Assert.True(EngineLoop.RunUntil(() => sdk.RewardedAdReady));
+		var swrve = SwrveComponent.Instance.SDK;
+		Assert.IsType<CRMMessageListener>(swrve.GlobalMessageListener);
+		swrve.GlobalMessageListener.OnShow();
+		Assert.Equal(new[] { DravaRioSDK.StateChangeActions.Pause }, _stateChanges);
+
+		sdk.TrackCustomEvent("race_won", new Dictionary<string, string> { { "track", "derby" } }, true);
+		DravaRioSDK.SetPlayerKnownProperty(PlayerProperties.KnownProperties.FirstName, "Ann");
+		sdk.ScheduleLocalNotification("Energy", "Your energy is full", 600);
+		sdk.newConversationStarted("");
+		sdk.alertToRateAppAction("HS_RATE_ALERT_SUCCESS");
+		Assert.Equal(new[] { "app_start", "race_won", "user.update", "user.update" }, swrve.Sent.Select(e => e.Key));
+		Assert.Equal("derby", swrve.Sent[1].Value["track"]);
+		Assert.Equal(new[] { "first_name", "has_contacted_support" }, swrve.Sent.Skip(2).Select(e => e.Value.Keys.Single()));
+		var analytics = (AWSTracker)typeof(DravaRioSDK).GetField("_awsTracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sdk);
+		Assert.Equal("HS_RATE_ALERT_SUCCESS", analytics.Events.Last().Value["response"]);
+		Assert.Equal("Energy: Your energy is full", AndroidDevice.Notifications.Values.Single());
+	}
+
+	[Fact]
+	public void ARelaunchKeepsTheTpdidAndPropertiesAndRegistrationFailuresLeaveTheSdkRunning()
+	{
+		var sdk = StartSdk();
+		Assert.True(DravaRioSDK.IsFirstLaunch);
+		string tpdid = sdk.Tpdid;
+		DravaRioSDK.SetPlayerCustomProperty("horse", "Bolt");
+		Relaunch();
+		Assert.Equal(tpdid, StartSdk().Tpdid);
+		Assert.False(DravaRioSDK.IsFirstLaunch);
+		Assert.True(EngineLoop.RunUntil(() => _server.Registrations.Count == 2));
+		Assert.Equal(tpdid, (string)_server.Registrations[1]["tpdid"]);
+		Assert.Equal("Bolt", DravaRioSDK.PlayerProperties.customProperties["horse"]);
+
+		// A new install on a device that is offline: init goes on unregistered, registration follows.
+		PlayerPrefs.DeleteAll();
+		Relaunch();
+		Application.internetReachability = NetworkReachability.NotReachable;
+		sdk = StartSdk();
+		Assert.Equal(string.Empty, sdk.Tpdid);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Assert.True(EngineLoop.RunUntil(() => sdk.Tpdid == tpdid));
+
+		// A server that cannot be reached.
+		PlayerPrefs.DeleteAll();
+		StandInSettings.Section("web")["hosts"] = new JObject();
+		Relaunch();
+		Assert.Equal(string.Empty, StartSdk().Tpdid);
+	}
+
+	[Fact]
+	public void PermissionAnswersMarkOnlyPermanentDenialsAsNeverAskAgain()
+	{
+		StandInSettings.Section("android")["permissions"] = new JObject { ["android.permission.CAMERA"] = "never", ["android.permission.READ_CONTACTS"] = "denied" };
+		var sdk = DravaRioSDK.Instance;
+		List<AndroidPermissionRequestResult> results = null;
+		Action<List<AndroidPermissionRequestResult>> onResults = r => results = r;
+		DravaRioSDK.OnAndroidPermissionCallback += onResults;
+		try
+		{
+			Assert.Equal(AndroidPermissionStatus.Denied, sdk.GetAndroidPermissionStatus("android.permission.GET_ACCOUNTS"));
+			sdk.RequestAndroidPermissions(new[] { "android.permission.CAMERA", "android.permission.READ_CONTACTS", "android.permission.GET_ACCOUNTS" });
+			Assert.True(EngineLoop.RunUntil(() => results != null));
+			Assert.Equal(new[] { (AndroidPermissionStatus.Denied, true), (AndroidPermissionStatus.Denied, false), (AndroidPermissionStatus.Granted, false) },
+				results.Select(r => (r.Status, r.NeverAskAgain)));
+			Assert.Equal(AndroidPermissionStatus.Granted, sdk.GetAndroidPermissionStatus("android.permission.GET_ACCOUNTS"));
+		}
+		finally { DravaRioSDK.OnAndroidPermissionCallback -= onResults; }
+	}
+
+	[Fact]
+	public void DeclinedPurchasesFailAndOnlyAPassedVerificationReportsRevenue()
+	{
+		var sdk = StartSdk();
+		string failure = null;
+		var verifications = new List<ADJPVerificationState>();
+		Action<Product, string> onFailed = (product, reason) => failure = reason;
+		Action<ADJPVerificationInfo, Product> onVerified = (info, product) => verifications.Add(info.VerificationState);
+		DravaRioSDK.OnProductPurchaseFailed += onFailed;
+		DravaRioSDK.OnPurchaseVerificationComplete += onVerified;
+		try
+		{
+			sdk.InitPurchasing(new List<CrossPlatformProduct> { new CrossPlatformProduct("horseshoes_10", "ios.horseshoes_10", "horseshoes_10", ProductType.Consumable) });
+			Assert.True(EngineLoop.RunUntil(() => sdk.PuchasingAvailable));
+			sdk.PurchaseProduct("horseshoes_10");
+			Assert.True(EngineLoop.RunUntil(() => failure != null));
+			Assert.Equal("PaymentDeclined", failure);
+
+			UnityPurchasing.PayNextPurchase();
+			sdk.PurchaseProduct("horseshoes_10");
+			Assert.True(EngineLoop.RunUntil(() => verifications.Count == 1));
+			UnityPurchasing.PayNextPurchase();
+			AdjustPurchase.PassNextVerification();
+			sdk.PurchaseProduct("horseshoes_10");
+			Assert.True(EngineLoop.RunUntil(() => verifications.Count == 2 && _server.Receipts.Count == 2));
+			Assert.Equal(new[] { ADJPVerificationState.ADJPVerificationStateNotVerified, ADJPVerificationState.ADJPVerificationStatePassed }, verifications);
+			Assert.Equal(new double?[] { 4.99 }, Adjust.Tracked.Where(e => e.eventToken == "purchase").Select(e => e.revenue));
+			Assert.Equal(sdk.Tpdid, (string)_server.Receipts[0]["tpdid"]);
+		}
+		finally
+		{
+			DravaRioSDK.OnProductPurchaseFailed -= onFailed;
+			DravaRioSDK.OnPurchaseVerificationComplete -= onVerified;
+		}
+	}
+
+	[Fact]
+	public void ARewardedVideoRewardsItsPlacementAndAnInterstitialWithoutFillIsNotShown()
+	{
+		var sdk = StartSdk();
+		sdk.PlayerID = "player-1";
+		AdsPlacement reward = null;
+		Action<AdsPlacement> onReward = placement => reward = placement;
+		DravaRioSDK.OnRewardedVideoAdReward += onReward;
+		try
+		{
+			sdk.InitRewardedVideoAd("player-1");
+			sdk.InitInterstialAd("player-1", true);
+			Assert.True(EngineLoop.RunUntil(() => sdk.RewardedAdReady));
+			Assert.True(sdk.ShowRewardedVideoAd("double_cash", "shop"));
+			Assert.True(EngineLoop.RunUntil(() => reward != null));
+			Assert.Equal(("double_cash", "Virtual Item", 1), (reward.PlacementName, reward.RewardName, reward.RewardAmount));
+			Assert.Contains(Adjust.Tracked, e => e.eventToken == "adcomplete");
+			Assert.Contains(SwrveComponent.Instance.SDK.Sent, e => e.Value.ContainsKey("has_watched_ad"));
+			EngineLoop.Run(1f);
+			Assert.False(sdk.ShowInterstitialAd("interstitial"));
+		}
+		finally { DravaRioSDK.OnRewardedVideoAdReward -= onReward; }
+	}
+}
