@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using DravaRio;
 using PhotoFinish.Storage;
 
 /// <summary>
@@ -21,11 +23,28 @@ public class GameStart : MonoBehaviour {
 		gameObject.AddComponent<ResourceManager>();
 		gameObject.AddComponent<StoreItemManager>();
 		gameObject.AddComponent<Helpers>();
+		gameObject.AddComponent<TTNativeUtils>();
+		gameObject.AddComponent<SocialInterface>();
+		gameObject.AddComponent<AchievementManager>();
+		gameObject.AddComponent<NotificationManager>();
 		Instantiate(Resources.Load<GameObject>("Prefabs/UIRoot")).name = "UIRoot";
 
 		iLoc.Initialize(Resources.Load<LocalizationConfig>("LocalizationConfig"));
 		TTDynamicData.Initialize();
 		PersistentData.Initialize(UserDataManager.Instance, RegionDataManager.Instance, UserHorseManager.Instance, UpgradeManager.Instance, iLoc.Instance);
+
+		DravaRioSDK.OnAppStateChange += OnAppStateChange;
+		DravaRioSDK.OnInAppMessageAction += OnInAppMessageAction;
+		DravaRioSDK.Instance.Initialize();
+	}
+
+	/// <summary>The game pauses while an in-app message covers it.</summary>
+	void OnAppStateChange(DravaRioSDK.StateChangeActions action, DravaRioSDK.StateChangeReasons reason) {
+		TTUtils.SetTimeScale(action == DravaRioSDK.StateChangeActions.Pause ? 0f : 1f);
+	}
+
+	void OnInAppMessageAction(Dictionary<string, string> data, string action) {
+		Logger.Info("In-app message action " + action);
 	}
 
 	void Start() {

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using DravaRio;
+
 public enum TTAMEventType {
 	Info,
 	IAP,
@@ -11,7 +14,7 @@ public static class TTEventNames {
 }
 
 /// <summary>
-/// The game's analytics events.
+/// The game's analytics events, handed to the SDK's tracking calls.
 /// </summary>
 public class TTAnalyticsManager {
 	public static readonly TTAnalyticsManager Instance = new TTAnalyticsManager();
@@ -22,7 +25,10 @@ public class TTAnalyticsManager {
 	}
 
 	public void TrackFTUEStep(int phase, float secondsSinceLastStep, float totalSeconds) {
-		Track("ftue.phase" + phase, secondsSinceLastStep.ToString("F1") + "/" + totalSeconds.ToString("F1"));
+		DravaRioSDK.Instance.TrackFtueStep("phase" + phase, phase, 1, new Dictionary<string, string> {
+			{ "seconds_since_last_step", secondsSinceLastStep.ToString("F1") },
+			{ "total_seconds", totalSeconds.ToString("F1") }
+		});
 	}
 
 	public void TrackRaceEvent(TTEventNames.RaceAction action) {
@@ -30,6 +36,6 @@ public class TTAnalyticsManager {
 	}
 
 	void Track(string eventName, string label) {
-		Logger.Info("Analytics " + eventName + " " + label);
+		DravaRioSDK.Instance.TrackCustomEvent(eventName, new Dictionary<string, string> { { "label", label ?? string.Empty } });
 	}
 }

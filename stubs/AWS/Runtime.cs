@@ -48,17 +48,6 @@ namespace Amazon
             if (_host == null) throw new InvalidOperationException("UnityInitializer.AttachToGameObject must be called before a service call");
         }
     }
-
-    /// <summary>The plug-in's push registration: a token for this device and these sender ids, none without a network.</summary>
-    [JavaClass("com.amazonaws.unity.AWSUnityGCMWrapper")]
-    static class GcmRegistration
-    {
-        public static string register(string senderIds)
-        {
-            if (Application.internetReachability == NetworkReachability.NotReachable) return null;
-            return ServiceCall.IdFrom(SystemInfo.deviceUniqueIdentifier + "/" + senderIds).Replace("-", "");
-        }
-    }
 }
 
 namespace Amazon.Runtime
