@@ -161,7 +161,7 @@ public class AdManager : MonoBehaviour
 
     #endregion
 
-    public void ShowVideoAd(Action<bool> callback, int reward, string location)
+    public void ShowVideoAd(Action<bool> callback, int reward = 1, string location = "")
     {
         if(Application.isEditor)
         {

@@ -36,6 +36,9 @@ public class GameStart : MonoBehaviour {
 		DravaRioSDK.OnAppStateChange += OnAppStateChange;
 		DravaRioSDK.OnInAppMessageAction += OnInAppMessageAction;
 		DravaRioSDK.Instance.Initialize();
+
+		PlunderLeague.Initialize(TTRuntime.Instance.Variables.plunderLeagueClientApp);
+		PlunderLeague.ReportLaunch();
 	}
 
 	/// <summary>The game pauses while an in-app message covers it.</summary>

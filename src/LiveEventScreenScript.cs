@@ -569,7 +569,7 @@ public class LiveEventScreenScript : MonoBehaviour
 
     private void OnRefillEnergy()
     {
-        TTStoreItem storeItem = TTStoreItemManager.Instance.GetFirstStoreItemByTag(TTStoreItemTag.energy);
+        StoreItem storeItem = StoreItemManager.Instance.GetFirstStoreItemByTag(TTStoreItemTag.energy);
         TTIAPManager.Instance.AttemptPurchase
         (
             storeItem, 
@@ -578,7 +578,7 @@ public class LiveEventScreenScript : MonoBehaviour
         );
     }
 
-    private void OnEnergyRefillSuccess(TTStoreItem storeItem)
+    private void OnEnergyRefillSuccess(StoreItem storeItem)
     {
         PopupButton okBtn = new PopupButton("OK", gameObject, null, default(Color));
         ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupEnergyRefilled"), okBtn);    

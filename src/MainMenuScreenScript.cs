@@ -150,10 +150,10 @@ public class MainMenuScreenScript : MonoBehaviour {
                 ScreenManager.Instance.CreateFTUEPopup(title, details, btn, !showForceUpgradePopup, false);
             } else {
                 // Bundles
-                System.Collections.Generic.List<TTStoreItem> bundles = TTBundleManager.Instance.GetMyActiveBundles();
+                System.Collections.Generic.List<StoreItem> bundles = TTBundleManager.Instance.GetMyActiveBundles();
                 // Only the first bundle tagged interstitial is shown; null entries are skipped.
                 if(bundles.Count > 0 && Helpers.instance.BOOT_PROMPT) {
-                    foreach(TTStoreItem bundle in bundles) {
+                    foreach(StoreItem bundle in bundles) {
                         if(bundle != null && bundle.HasTag(TTStoreItemTag.interstitial)) {
                             Helpers.instance.BOOT_PROMPT = false;
                             ScreenManager.Instance.ShowInterstitialPopup();

@@ -47,7 +47,7 @@ public class TTIAPManager : MonoBehaviour {
 	
     private readonly RenmeTec.Logger _logger = new RenmeTec.Logger("TTIAPManager");
 
-	System.Action<TTStoreItem> IAPSuccessCallback;
+	System.Action<StoreItem> IAPSuccessCallback;
 	System.Action<string> IAPFailureCallback;
 
 	string _lastStoreItemId;
@@ -69,8 +69,8 @@ public class TTIAPManager : MonoBehaviour {
 	}
 
 	public void Initialize() {		
-		var products = TTStoreItemManager.Instance.GetAllProductIds();
-		if (products != null && products.Count > 0)
+		var products = StoreItemManager.Instance.GetAllProductItemIds();
+		if (products != null && products.Length > 0)
 		{
 			var testProducts = new List<CrossPlatformProduct>();
 			foreach (string productId in products)
@@ -154,7 +154,7 @@ public class TTIAPManager : MonoBehaviour {
         else
         {
             UnlockProduct(product.definition.id);
-            TTStoreItem item = TTStoreItemManager.Instance.GetTTStoreItemByProductId(product.definition.id);
+            StoreItem item = StoreItemManager.Instance.GetStoreItemByProductId(product.definition.id);
             // Assumes the product id maps to a store item. A null item would throw here, after
             // UnlockProduct has already run.
             UserDataManager.Instance.userData.totalIAPSpend += item.costUsd;
@@ -167,7 +167,7 @@ public class TTIAPManager : MonoBehaviour {
         }
     }
 
-	public void AttemptPurchase(TTStoreItem item, System.Action<TTStoreItem> successCallback, System.Action<string> failureCallback) {
+	public void AttemptPurchase(StoreItem item, System.Action<StoreItem> successCallback, System.Action<string> failureCallback) {
 		IAPSuccessCallback = successCallback;
 		IAPFailureCallback = failureCallback;
 
@@ -206,9 +206,9 @@ public class TTIAPManager : MonoBehaviour {
 
     private void ReportPurchaseToAnalytics(string productID, string transactionId, string receipt, string iapStatus = "Success", bool isTestPurchase = false, bool isFailedPurchase = false) 
     {
-		TTStoreItemManager mgr = TTStoreItemManager.Instance;
+		StoreItemManager mgr = StoreItemManager.Instance;
 		if (mgr != null) {
-			TTStoreItem item = mgr.GetTTStoreItemByItemId(_lastStoreItemId);
+			StoreItem item = mgr.GetStoreItemById(_lastStoreItemId);
 			if (item != null) {
                 // Store purchase amount. This is used for segmenting reporting data
 			    UserDataManager.Instance.userData.totalIAPSpend += item.costUsd;
@@ -245,13 +245,13 @@ public class TTIAPManager : MonoBehaviour {
             return;
         }
         
-        TTStoreItemManager mgr = TTStoreItemManager.Instance;
+        StoreItemManager mgr = StoreItemManager.Instance;
 	    if (mgr == null) {
 	        OnPurchaseFail("Store Manager is null for" + itemId + ", purchase failed. :(");
 	        return;
 	    }
 	    
-	    TTStoreItem item = mgr.GetTTStoreItemByItemId(itemId);
+	    StoreItem item = mgr.GetStoreItemById(itemId);
         if (item == null) {
             OnPurchaseFail("Store item is null for " + itemId + ", purchase failed. :(");
             return;
@@ -308,7 +308,7 @@ public class TTIAPManager : MonoBehaviour {
 			toReturn == "$" || 
 			toReturn == "$0.01" || 
 			toReturn == " $") {
-			TTStoreItem item = TTStoreItemManager.Instance.GetTTStoreItemByProductId(productId);
+			StoreItem item = StoreItemManager.Instance.GetStoreItemByProductId(productId);
 			if (item != null) {
 				if (item.costUsd > 0) {
 					_logger.Warning ("Failed to localize price on " + productId);

@@ -11,6 +11,7 @@ public class TTRuntime {
 		public int latestAndroidVersion;
 		public bool forceUpgradeAndroidVersion;
 		public int maxWatchToEarnPerSession;
+		public string plunderLeagueClientApp;
 	}
 
 	public class PurchaseBehaviourSettings {
