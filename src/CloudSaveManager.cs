@@ -62,6 +62,7 @@ public class CloudSaveManager : MonoBehaviour
             }
 			
 			// Restarts itself instead of looping, so each cycle runs its own fresh 30-second wait.
+			_secsCounted = 0;
 			StartCoroutine(SaveChecker());
         }
 	}

@@ -2,7 +2,6 @@ using Facebook.Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DravaRio;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,9 @@ using PhotoFinish.Storage;
 
 /// <summary>
 /// The game's start: creates the managers the scene holds and the interface, loads localization, the
-/// remote data and the saved game, then opens the main menu.
+/// remote data and the saved game, joins the online services (Facebook's startup signs in to AWS, a
+/// registered device subscribes to its language's topic), starts the cloud-save checker, then opens
+/// the main menu.
 /// </summary>
 public class GameStart : MonoBehaviour {
 	void Awake() {
@@ -21,6 +23,11 @@ public class GameStart : MonoBehaviour {
 		gameObject.AddComponent<ResourceManager>();
 		gameObject.AddComponent<StoreItemManager>();
 		gameObject.AddComponent<Helpers>();
+		FacebookManager.OnFacebookStartup += (facebookId, accessToken) => AWSManager.Instance.Initialize(accessToken);
+		AWSManager.OnDeviceRegistered += () => AWSManager.Instance.SubscribeToTopics(iLoc.Instance.CurLanguage);
+		gameObject.AddComponent<AWSManager>();
+		gameObject.AddComponent<FacebookManager>();
+		gameObject.AddComponent<CloudSaveManager>();
 		Instantiate(Resources.Load<GameObject>("Prefabs/UIRoot")).name = "UIRoot";
 
 		iLoc.Initialize(Resources.Load<LocalizationConfig>("LocalizationConfig"));
@@ -30,6 +37,7 @@ public class GameStart : MonoBehaviour {
 
 	void Start() {
 		TTDynamicData.LoadDynamicDataFromWeb();
+		CloudSaveManager.Instance.Resume();
 		ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_MAINMENU);
 	}
 }

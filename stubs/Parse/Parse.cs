@@ -1,11 +1,13 @@
 // Stand-in for the Parse SDK (namespace Parse): objects, saving and equality queries, as Tasks. No
-// server: objects live in a store kept in memory, seeded from the "parse" settings, class name to
-// rows: {"UserStables": [{"objectId": "s1", "fb_id": "1002", "horse1": "name=Star~attr1=120", ...}]}.
-// Queries hand out copies; a save stores a copy. Tasks complete at once, their continuations run on
-// worker threads as with a real request.
+// server: objects live in a store seeded from the "parse" settings, class name to rows:
+// {"UserStables": [{"objectId": "s1", "fb_id": "1002", "horse1": "name=Star~attr1=120", ...}]};
+// saved objects are also kept in parse.json under Application.persistentDataPath, as a server keeps
+// them across restarts of the game. Queries hand out copies; a save stores a copy. Tasks complete at
+// once, their continuations run on worker threads as with a real request.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -52,6 +54,7 @@ namespace Parse
             {
                 if (ObjectId == null) ObjectId = ParseStore.NewId();
                 ParseStore.Rows(ClassName)[ObjectId] = new Dictionary<string, object>(_fields);
+                ParseStore.Keep(ClassName, ObjectId, _fields);
             }
             return Task.CompletedTask;
         }
@@ -127,9 +130,24 @@ namespace Parse
                         fields.Remove("objectId");
                         Rows(seeded.Name)[id] = fields;
                     }
+                foreach (var saved in Saved().Properties())
+                    foreach (var row in ((JObject)saved.Value).Properties())
+                        Rows(saved.Name)[row.Name] = (Dictionary<string, object>)StandInSettings.Plain(row.Value);
             }
             if (!_classes.TryGetValue(className, out var rows)) _classes[className] = rows = new Dictionary<string, Dictionary<string, object>>();
             return rows;
+        }
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "parse.json"); } }
+        static JObject Saved() { return File.Exists(FilePath) ? JObject.Parse(File.ReadAllText(FilePath)) : new JObject(); }
+
+        /// <summary>Writes the saved row to the file, over the seed and earlier saves of that id.</summary>
+        public static void Keep(string className, string id, Dictionary<string, object> fields)
+        {
+            var saved = Saved();
+            if (!(saved[className] is JObject rows)) saved[className] = rows = new JObject();
+            rows[id] = JObject.FromObject(fields);
+            File.WriteAllText(FilePath, saved.ToString());
         }
 
         /// <summary>A new object id: ten letters and digits.</summary>

@@ -122,7 +122,8 @@ namespace UnityEngine
         public static string deviceModel { get { return "Stand-in Android device"; } }
         public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return "Android OS (stand-in on " + Environment.OSVersion + ")"; } }
-        public static string deviceUniqueIdentifier { get { return ((uint)Environment.MachineName.GetHashCode()).ToString("x8"); } }
+        /// <summary>The same on every run on this machine, as a device's id is.</summary>
+        public static string deviceUniqueIdentifier { get { return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName)), 0, 4).ToLowerInvariant(); } }
     }
 
     public static class PlayerPrefs
