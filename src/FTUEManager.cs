@@ -435,7 +435,7 @@ public class FTUEManager : MonoBehaviour
         float bump = TTRuntime.Instance.Variables.dynamicDifficultyBump;
         if (fromOnline)
         {
-            if (UserDataManager.Instance.userData.winStreak > 1)
+            if (UserDataManager.Instance.userData.winStreak > 0)
                 UserDataManager.Instance.userData.winStreak++;
             else
                 UserDataManager.Instance.userData.winStreak = 1;

@@ -7,7 +7,8 @@ using PhotoFinish.Storage;
 /// The game's start: creates the managers the scene holds and the interface, loads localization, the
 /// remote data and the saved game, joins the online services (Facebook's startup signs in to AWS, a
 /// registered device subscribes to its language's topic), starts the cloud-save checker, then opens
-/// the main menu. The SDK and Plunder League start with the game.
+/// the main menu. The SDK and Plunder League start with the game; ads start once the player's identity
+/// is known (the device is registered).
 /// </summary>
 public class GameStart : MonoBehaviour {
 	void Awake() {
@@ -30,10 +31,15 @@ public class GameStart : MonoBehaviour {
 		gameObject.AddComponent<AchievementManager>();
 		gameObject.AddComponent<NotificationManager>();
 		FacebookManager.OnFacebookStartup += (facebookId, accessToken) => AWSManager.Instance.Initialize(accessToken);
-		AWSManager.OnDeviceRegistered += () => AWSManager.Instance.SubscribeToTopics(iLoc.Instance.CurLanguage);
+		AWSManager.OnDeviceRegistered += () => {
+			AWSManager.Instance.SubscribeToTopics(iLoc.Instance.CurLanguage);
+			AdManager.Instance.Initialize();
+		};
 		gameObject.AddComponent<AWSManager>();
 		gameObject.AddComponent<FacebookManager>();
 		gameObject.AddComponent<CloudSaveManager>();
+		gameObject.AddComponent<TTIAPManager>();
+		gameObject.AddComponent<AdManager>();
 		Instantiate(Resources.Load<GameObject>("Prefabs/UIRoot")).name = "UIRoot";
 
 		iLoc.Initialize(Resources.Load<LocalizationConfig>("LocalizationConfig"));

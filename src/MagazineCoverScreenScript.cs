@@ -1,5 +1,4 @@
 using UnityEngine;
-using iLoc;
 
 /// <summary>
 /// Shows the player's foal on a mock magazine cover with exit and share controls.

@@ -415,6 +415,10 @@ public class MainMenuScreenScript : MonoBehaviour {
         Logger.Debug("OnBarnTap()");
     }
 
+    private void GoToFoalTraining() {
+        ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_FOALTRAINING, ScreenTweens.TWEEN_LEFT);
+    }
+
     public void OnFoalPoppitTap(GameObject btn) {
         if (!_isInputLocked) {
             // Locked so a second tap during the 0.3s punch can't queue another GoToFoalTraining.

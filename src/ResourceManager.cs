@@ -45,6 +45,29 @@ public class ResourceManager : MonoBehaviour {
 		Changed("energy", added, category, label);
 	}
 
+	/// <summary>
+	/// Buys the shop item through the store: once paid, its horseshoes, cash and energy are the
+	/// player's; a failure shows why.
+	/// </summary>
+	public void ConfirmPurchase(StoreItem item) {
+		TTIAPManager.Instance.AttemptPurchase(item, OnPurchaseSuccess, OnPurchaseFailure);
+	}
+
+	void OnPurchaseSuccess(StoreItem item) {
+		User user = UserDataManager.Instance.userData;
+		AddPremium(item.premium, Category.IAP, item.productId);
+		AddCash(item.cash, Category.IAP, item.productId);
+		user.energy += item.energy;
+		user.highestIAPSpend = Mathf.Max(user.highestIAPSpend, item.costUsd);
+		PersistentData.SetDirty(true);
+		HUDScript.Instance.DoHUDUpdate();
+		ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupPurchaseComplete", new iLocHash("item", iLoc.T(item.title))), new PopupButton("OKAY!"));
+	}
+
+	void OnPurchaseFailure(string reason) {
+		ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupPurchaseFailed") + reason, new PopupButton("OKAY"));
+	}
+
 	void Changed(string resource, int amount, Category category, string label) {
 		Logger.Debug(resource + " " + amount + " (" + category + " " + label + ")");
 		PersistentData.SetDirty(false);

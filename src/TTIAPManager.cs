@@ -80,8 +80,8 @@ public class TTIAPManager : MonoBehaviour {
 				testProducts.Add(new CrossPlatformProduct(productId, productId, productId, ProductType.Consumable));
 			}
 
-			// These handlers are added on every Initialize call. AttemptPurchase calls Initialize
-			// again when not yet initialised, which stacks duplicate subscriptions.
+			// AttemptPurchase calls Initialize again when not yet initialised: the purchase handlers
+			// are taken off first so they are never added twice; the two set up here stack.
 			DravaRioSDK.OnPurchasingInitialized += delegate (IStoreController controller) {
 				_logger.Debug("Purchasing OnPurchasingInitialized");
 				_controller = controller;
@@ -95,6 +95,9 @@ public class TTIAPManager : MonoBehaviour {
                 _isInitialized = false;
 			};
 
+			DravaRioSDK.OnProductPurchaseSuccess -= this.OnProductPurchaseSuccess;
+			DravaRioSDK.OnProductPurchaseFailed -= this.OnProductPurchaseFailed;
+			DravaRioSDK.OnPurchaseVerificationComplete -= this.OnPurchaseVerificationComplete;
 			DravaRioSDK.OnProductPurchaseSuccess += this.OnProductPurchaseSuccess;
 			DravaRioSDK.OnProductPurchaseFailed += this.OnProductPurchaseFailed;
 			DravaRioSDK.OnPurchaseVerificationComplete += this.OnPurchaseVerificationComplete;
@@ -321,4 +324,23 @@ public class TTIAPManager : MonoBehaviour {
 
 		return toReturn;
 	}
+}
+
+internal class Receipt {
+	public string Store;
+	public string TransactionID;
+	public string Payload;
+}
+
+internal class AndroidReceiptPayload {
+	public string json;
+}
+
+internal class AndroidReceiptPayloadJson {
+	public string packageName;
+	public string purchaseState;
+	public string purchaseTime;
+	public string purchaseToken;
+	
+	public string productId;
 }
