@@ -40,6 +40,7 @@ public class GameStart : MonoBehaviour {
 		gameObject.AddComponent<CloudSaveManager>();
 		gameObject.AddComponent<TTIAPManager>();
 		gameObject.AddComponent<AdManager>();
+		gameObject.AddComponent<FTUEManager>();
 		Instantiate(Resources.Load<GameObject>("Prefabs/UIRoot")).name = "UIRoot";
 
 		iLoc.Initialize(Resources.Load<LocalizationConfig>("LocalizationConfig"));

@@ -83,6 +83,7 @@ public class LiveEventScreenScript : MonoBehaviour
         _allowInput = true;
 
         BarnHelpers.Instance.Disable3dCameras();
+        DoPopupChecks();
     }
 	
 	void Start()
@@ -1112,7 +1113,7 @@ public class LiveEventScreenScript : MonoBehaviour
                     // Bring to breeding if you don't have a horse
                     LocalizedString header = iLoc.T("lblFoalNewHorseNeeded");
                     LocalizedString body = iLoc.T("lblNoHorseInTier", new iLocHash("tier", RegionDataManager.Instance.CUR_VIEWING_REGION.ToString()));
-                    PopupButton btn = new PopupButton("OKAY!", gameObject, "OnBreedPreviousTierClicked", default(Color));
+                    PopupButton btn = new PopupButton("OKAY!", gameObject, "OnGoToBreeding", default(Color));
                     ScreenManager.Instance.CreateFTUEPopup(header, body, btn, true, false);
                 }
                 else if (curHorse.lifeStage == Horse.LifeStage.ADULT)

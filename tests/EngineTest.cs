@@ -44,10 +44,11 @@ public abstract class EngineTest : IDisposable
 		foreach (var (field, value) in _statics) field.SetValue(null, value);
 	}
 
-	/// <summary>Starts the game as the host does.</summary>
-	protected static void Boot()
+	/// <summary>Starts the game as the host does, for a player past the tutorial unless told otherwise.</summary>
+	protected static void Boot(bool tutorialDone = true)
 	{
 		new GameObject("GameStart").AddComponent<GameStart>();
+		if (tutorialDone) UserDataManager.Instance.userData.ftuePhaseIndex = 4;
 		EngineLoop.Step();
 	}
 
