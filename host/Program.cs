@@ -1,6 +1,6 @@
 // The start: a console stand-in for the Unity player. It creates the game's start object, runs
 // frames, prints what the screen shows and takes typed input, one command a line:
-//   show | tap <object> | send <object> <method> [<argument>] | open <view path> | key <KeyCode>
+//   show | tap <object, spaces allowed> | send <object> <method> [<argument>] | open <view path> | key <KeyCode>
 //   wait <seconds> | quit
 // Options: --data <folder> (where PlayerPrefs and saved files go), --settings <file> (stand-in settings).
 // A "registration" setting with a "port" starts the SDK's registration server stand-in there.
@@ -37,6 +37,7 @@ static class Program
             }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
         }
+        EngineLoop.Quit();
         PlayerPrefs.Save();
         return 0;
     }
@@ -54,7 +55,7 @@ static class Program
             case "show": Show(); return true;
             case "wait": EngineLoop.Run(float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture)); return true;
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), p[1], true)); break;
-            case "tap": Find(p[1]).SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver); break;
+            case "tap": Find(string.Join(" ", p.Skip(1))).SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver); break;
             case "send": Find(p[1]).SendMessage(p[2], p.Length > 3 ? Argument(p[3]) : null); break;
             case "open":
                 var view = File.Exists(p[1]) ? Resources.LoadFile(p[1]) : Resources.Load<GameObject>(p[1]);

@@ -95,9 +95,19 @@ namespace UnityEngine
             _roots.Clear(); _behaviours.Clear(); _coroutines.Clear(); _invokes.Clear(); _toDestroy.Clear();
             while (_mainThread.TryDequeue(out _)) { }
             Errors.Clear();
+            _quitting = false;
             Time.Reset();
             Resetting?.Invoke();
         }
+
+        /// <summary>The player is closing: every behaviour hears OnApplicationQuit, once.</summary>
+        public static void Quit()
+        {
+            if (_quitting) return;
+            _quitting = true;
+            foreach (var b in _behaviours.ToList()) if (!b._destroyed) Call(b, "OnApplicationQuit");
+        }
+        static bool _quitting;
 
         /// <summary>Queues work from another thread to run at the start of the next frame.</summary>
         public static void RunOnMainThread(Action action) { _mainThread.Enqueue(action); }

@@ -108,7 +108,7 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
         public static bool QuitRequested { get; set; }
         public static void OpenURL(string url) { OpenedUrls.Add(url); Console.WriteLine("Application.OpenURL: " + url); }
-        public static void Quit() { QuitRequested = true; PlayerPrefs.Save(); Console.WriteLine("Application.Quit"); }
+        public static void Quit() { QuitRequested = true; Console.WriteLine("Application.Quit"); EngineLoop.Quit(); PlayerPrefs.Save(); }
     }
 
     public static class Screen
