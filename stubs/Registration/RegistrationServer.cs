@@ -10,55 +10,21 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace StandIn
 {
-    public sealed class RegistrationServer : IDisposable
+    public sealed class RegistrationServer : LoopbackHttpServer
     {
-        readonly HttpListener _listener = new HttpListener();
         readonly Dictionary<string, string> _tpdids = new Dictionary<string, string>();
         /// <summary>The registrations received (decoded) and the receipts posted, in order.</summary>
         public readonly List<JObject> Registrations = new List<JObject>(), Receipts = new List<JObject>();
-        public string Address { get; }
 
-        /// <summary>Listens on 127.0.0.1 at the port, or at a free one when it is 0.</summary>
-        public RegistrationServer(int port = 0)
-        {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Address = "http://127.0.0.1:" + port;
-            _listener.Prefixes.Add(Address + "/");
-            _listener.Start();
-            Task.Run(Serve);
-        }
+        public RegistrationServer(int port = 0) : base(port) { }
 
-        async Task Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = await _listener.GetContextAsync(); }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException) { return; }
-                var (status, body) = Answer(context.Request);
-                var bytes = Encoding.UTF8.GetBytes(body);
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json";
-                await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        (int, string) Answer(HttpListenerRequest request)
+        protected override (int, string) Answer(HttpListenerRequest request)
         {
             if (string.IsNullOrEmpty(request.Headers["x-api-key"])) return (403, "{\"message\":\"Forbidden\"}");
             try
@@ -87,7 +53,5 @@ namespace StandIn
                 return (400, "{\"message\":\"Bad request\"}");
             }
         }
-
-        public void Dispose() { _listener.Close(); }
     }
 }
