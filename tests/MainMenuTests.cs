@@ -148,6 +148,13 @@ public class MainMenuTests : EngineTest
 		Tap("FoalPoppit");
 		EngineLoop.Run(0.8f);
 		Assert.Equal(Screens.SCREEN_FOALTRAINING, Current);
+
+		RemoteData(d => d["purchase_behaviour"]["show_free_horseshoes_button"] = true);
+		Restart();
+		EngineLoop.Run(1.6f);
+		Assert.Null(GameObject.Find("BtnAskFriends"));
+		Tap("BtnFreeHorseshoes");
+		Assert.NotNull(GameObject.Find("FreeHorseshoesScreen"));
 	}
 
 	[Fact]
