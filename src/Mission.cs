@@ -31,10 +31,7 @@ public class Mission {
 	/// </summary>
 	public static List<Mission> Parse(string csv) {
 		var missions = new List<Mission>();
-		string[] lines = csv.Split('\n');
-		for (int i = 1; i < lines.Length; i++) {
-			string[] c = lines[i].Trim().Split(',');
-			if (c.Length < 15) continue;
+		foreach (string[] c in DataRows.Read(csv, 15)) {
 			missions.Add(new Mission {
 				region = int.Parse(c[0]), type = c[1], idx = int.Parse(c[2]), objective = c[3],
 				energycost = int.Parse(c[4]), reward = int.Parse(c[5]),

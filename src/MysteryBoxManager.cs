@@ -30,10 +30,7 @@ public class MysteryBoxManager : MonoBehaviour {
 		get {
 			if (_boxes == null) {
 				_boxes = new List<MysteryBox>();
-				string[] lines = TextAssetManager.Instance.MYSTERYBOX_DATA.text.Split('\n');
-				for (int i = 1; i < lines.Length; i++) {
-					string[] c = lines[i].Trim().Split(',');
-					if (c.Length < 5) continue;
+				foreach (string[] c in DataRows.Read(TextAssetManager.Instance.MYSTERYBOX_DATA.text, 5)) {
 					_boxes.Add(new MysteryBox { id = c[0], boxClass = (CollectibleClass)Enum.Parse(typeof(CollectibleClass), c[1]),
 						cash = int.Parse(c[2]), premium = int.Parse(c[3]), energy = int.Parse(c[4]) });
 				}

@@ -36,10 +36,7 @@ public class UpgradeManager : MonoBehaviour, RecordWriter {
 		get {
 			if (_upgrades == null) {
 				_upgrades = new List<Upgrade>();
-				string[] lines = TextAssetManager.Instance.UPGRADE_DATA.text.Split('\n');
-				for (int i = 1; i < lines.Length; i++) {
-					string[] c = lines[i].Trim().Split(',');
-					if (c.Length < 7) continue;
+				foreach (string[] c in DataRows.Read(TextAssetManager.Instance.UPGRADE_DATA.text, 7)) {
 					_upgrades.Add(new Upgrade { id = c[0], name = c[1], attribute = c[2], level = int.Parse(c[3]), cost_cash = int.Parse(c[4]),
 						boost = float.Parse(c[5], CultureInfo.InvariantCulture), minutes = int.Parse(c[6]) });
 				}
