@@ -3,7 +3,8 @@
 //   show | tap <object, spaces allowed> | send <object> <method> [<argument>] | open <view path> | key <KeyCode>
 //   wait <seconds> | quit
 // Options: --data <folder> (where PlayerPrefs and saved files go), --settings <file> (stand-in settings).
-// A "registration" setting with a "port" starts the SDK's registration server stand-in there.
+// A "registration" setting with a "port" starts the SDK's registration server stand-in there, a
+// "plunderleague" setting with a "port" the Plunder League event server's.
 using System;
 using System.IO;
 using System.Linq;
@@ -23,6 +24,8 @@ static class Program
         Application.SetPersistentDataPath(data);
         var registrationPort = (int?)StandIn.StandInSettings.Section("registration")["port"];
         if (registrationPort != null) new StandIn.RegistrationServer(registrationPort.Value);
+        var plunderLeaguePort = (int?)StandIn.StandInSettings.Section("plunderleague")["port"];
+        if (plunderLeaguePort != null) new StandIn.PlunderLeagueServer(plunderLeaguePort.Value);
         Start();
         EngineLoop.Step();
 

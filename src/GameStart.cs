@@ -7,8 +7,8 @@ using PhotoFinish.Storage;
 /// The game's start: creates the managers the scene holds and the interface, loads localization, the
 /// remote data and the saved game, joins the online services (Facebook's startup signs in to AWS, a
 /// registered device subscribes to its language's topic), starts the cloud-save checker, then opens
-/// the main menu. The SDK and Plunder League start with the game; ads start once the player's identity
-/// is known (the device is registered).
+/// the main menu. The SDK and Plunder League start with the game; the SDK's analytics and ads start
+/// once the player's identity is known (the device is registered).
 /// </summary>
 public class GameStart : MonoBehaviour {
 	void Awake() {
@@ -32,6 +32,7 @@ public class GameStart : MonoBehaviour {
 		gameObject.AddComponent<NotificationManager>();
 		FacebookManager.OnFacebookStartup += (facebookId, accessToken) => AWSManager.Instance.Initialize(accessToken);
 		AWSManager.OnDeviceRegistered += () => {
+			DravaRioSDK.Instance.PlayerID = AWSManager.Instance.GetCognitoId();
 			AWSManager.Instance.SubscribeToTopics(iLoc.Instance.CurLanguage);
 			AdManager.Instance.Initialize();
 		};

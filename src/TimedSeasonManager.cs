@@ -20,7 +20,6 @@ public class SpecialEventGraphic {
 /// </summary>
 public static class TimedSeasonManager {
 	public const int RACES_PER_TRACK = 25;
-	public const int TRACKS = 3;
 
 	public enum Status {
 		ACTIVE,

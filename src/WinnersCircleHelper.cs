@@ -61,7 +61,7 @@ public class WinnersCircleHelper : MonoBehaviour {
 			
 			// GetComponentsInChildren includes the root, so the whole horse moves to the
 			// WinnersCircle layer and its particle children are turned off.
-			Transform[] trans = horseObj.GetComponentsInChildren<Transform>(true);
+			Transform[] trans = horseObj.GetComponentsInChildren<Transform>();
 			foreach (Transform t in trans) {
 				t.gameObject.layer = LayerMask.NameToLayer("WinnersCircle");
 				if (t.name.Contains("HorseParticles")) {

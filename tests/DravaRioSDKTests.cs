@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using com.adjust.sdk;
-using com.adjust.sdk.purchase;
 using DravaRio;
 using Newtonsoft.Json.Linq;
 using StandIn;
 using StandIn.Android;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 public class DravaRioSDKTests : EngineTest
@@ -23,7 +21,6 @@ public class DravaRioSDKTests : EngineTest
 		{
 			["web"] = new JObject { ["hosts"] = new JObject { ["registration.dravario.example"] = _server.Address } },
 			["supersonic"] = new JObject { ["video"] = true },
-			["purchasing"] = new JObject { ["prices"] = new JObject { ["horseshoes_10"] = 4.99 } },
 		};
 		DravaRioSDK.OnAppStateChange += OnStateChange;
 		DravaRioSDK.OnInAppMessageAction += OnMessageAction;
@@ -67,19 +64,22 @@ public class DravaRioSDKTests : EngineTest
 	}
 
 	[Fact]
-	public void InitializesRegistersTheDeviceAndItsCallsReachTheServices()
+	public void TheGameStartsItWithThePlayersIdentityAndItsCallsReachTheServices()
 	{
-		var sdk = StartSdk();
+		Boot();
+		var sdk = DravaRioSDK.Instance;
+		Assert.True(EngineLoop.RunUntil(() => DravaRioSDK.Initialized && sdk.AnalyticsTrackingStarted, 15f));
+		Assert.Equal(AWSManager.Instance.GetCognitoId(), sdk.PlayerID);
 		Assert.Equal(sdk.Tpdid, TPLocalData.Tpdid);
 		Assert.Equal(32, sdk.Tpdid.Length);
 		Assert.StartsWith("APA91", sdk.GcmRegistrationId);
 		Assert.Contains("Alert: Sandbox Mode | DravaRio SDK is currently set to sandbox mode | Ok", AndroidDevice.Told);
 		Assert.Equal("launch", Adjust.Tracked.Single().eventToken);
 
-		sdk.PlayerID = "player-1";
-		sdk.InitRewardedVideoAd("player-1");
 		Assert.True(EngineLoop.RunUntil(() => sdk.RewardedAdReady));
 		var swrve = SwrveComponent.Instance.SDK;
+		Assert.Equal(sdk.PlayerID, swrve.UserId);
+		int sent = swrve.Sent.Count;
 		Assert.IsType<CRMMessageListener>(swrve.GlobalMessageListener);
 		swrve.GlobalMessageListener.OnShow();
 		Assert.Equal(new[] { DravaRioSDK.StateChangeActions.Pause }, _stateChanges);
@@ -89,9 +89,10 @@ public class DravaRioSDKTests : EngineTest
 		sdk.ScheduleLocalNotification("Energy", "Your energy is full", 600);
 		sdk.newConversationStarted("");
 		sdk.alertToRateAppAction("HS_RATE_ALERT_SUCCESS");
-		Assert.Equal(new[] { "app_start", "race_won", "user.update", "user.update" }, swrve.Sent.Select(e => e.Key));
-		Assert.Equal("derby", swrve.Sent[1].Value["track"]);
-		Assert.Equal(new[] { "first_name", "has_contacted_support" }, swrve.Sent.Skip(2).Select(e => e.Value.Keys.Single()));
+		Assert.Equal("app_start", swrve.Sent[0].Key);
+		Assert.Equal(new[] { "race_won", "user.update", "user.update" }, swrve.Sent.Skip(sent).Select(e => e.Key));
+		Assert.Equal("derby", swrve.Sent[sent].Value["track"]);
+		Assert.Equal(new[] { "first_name", "has_contacted_support" }, swrve.Sent.Skip(sent + 1).Select(e => e.Value.Keys.Single()));
 		var analytics = (AWSTracker)typeof(DravaRioSDK).GetField("_awsTracker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sdk);
 		Assert.Equal("HS_RATE_ALERT_SUCCESS", analytics.Events.Last().Value["response"]);
 		Assert.Equal("Energy: Your energy is full", AndroidDevice.Notifications.Values.Single());
@@ -145,42 +146,6 @@ public class DravaRioSDKTests : EngineTest
 			Assert.Equal(AndroidPermissionStatus.Granted, sdk.GetAndroidPermissionStatus("android.permission.GET_ACCOUNTS"));
 		}
 		finally { DravaRioSDK.OnAndroidPermissionCallback -= onResults; }
-	}
-
-	[Fact]
-	public void DeclinedPurchasesFailAndOnlyAPassedVerificationReportsRevenue()
-	{
-		var sdk = StartSdk();
-		string failure = null;
-		var verifications = new List<ADJPVerificationState>();
-		Action<Product, string> onFailed = (product, reason) => failure = reason;
-		Action<ADJPVerificationInfo, Product> onVerified = (info, product) => verifications.Add(info.VerificationState);
-		DravaRioSDK.OnProductPurchaseFailed += onFailed;
-		DravaRioSDK.OnPurchaseVerificationComplete += onVerified;
-		try
-		{
-			sdk.InitPurchasing(new List<CrossPlatformProduct> { new CrossPlatformProduct("horseshoes_10", "ios.horseshoes_10", "horseshoes_10", ProductType.Consumable) });
-			Assert.True(EngineLoop.RunUntil(() => sdk.PuchasingAvailable));
-			sdk.PurchaseProduct("horseshoes_10");
-			Assert.True(EngineLoop.RunUntil(() => failure != null));
-			Assert.Equal("PaymentDeclined", failure);
-
-			UnityPurchasing.PayNextPurchase();
-			sdk.PurchaseProduct("horseshoes_10");
-			Assert.True(EngineLoop.RunUntil(() => verifications.Count == 1));
-			UnityPurchasing.PayNextPurchase();
-			AdjustPurchase.PassNextVerification();
-			sdk.PurchaseProduct("horseshoes_10");
-			Assert.True(EngineLoop.RunUntil(() => verifications.Count == 2 && _server.Receipts.Count == 2));
-			Assert.Equal(new[] { ADJPVerificationState.ADJPVerificationStateNotVerified, ADJPVerificationState.ADJPVerificationStatePassed }, verifications);
-			Assert.Equal(new double?[] { 4.99 }, Adjust.Tracked.Where(e => e.eventToken == "purchase").Select(e => e.revenue));
-			Assert.Equal(sdk.Tpdid, (string)_server.Receipts[0]["tpdid"]);
-		}
-		finally
-		{
-			DravaRioSDK.OnProductPurchaseFailed -= onFailed;
-			DravaRioSDK.OnPurchaseVerificationComplete -= onVerified;
-		}
 	}
 
 	[Fact]

@@ -33,7 +33,7 @@ public class GameDataTests : EngineTest
 	[Fact]
 	public void OlderSaveIsImportedIntoTheLiveGame()
 	{
-		PlayerPrefs.SetString("install_date", "2020-01-01 10:00:00");
+		PlayerPrefs.SetString("install_date", "2019-03-01T10:00:00Z");
 		PlayerPrefs.SetInt("cash", 5000);
 		CryptoPlayerPrefs.SetInt("premium", 42);
 		PlayerPrefs.SetInt("ftuePhaseIndex", 4);
@@ -45,8 +45,11 @@ public class GameDataTests : EngineTest
 		PlayerPrefs.SetFloat("horse5.minAttr2", 200f);
 		PlayerPrefs.SetInt(PlayerPrefKeys.LanguagePref, (int)iLoc.Language.Italian);
 		PlayerPrefs.SetString(PlayerPrefKeys.UpgradeProgress + "Upgrade03", DateTime.UtcNow.ToString("o") + ",30");
+		PlayerPrefs.Save();
+		Application.SetPersistentDataPath(DataPath);
 		Boot();
 
+		Assert.Equal("2019-03-01T10:00:00Z", Player.installDate);
 		Assert.Equal(5000u, Player.cash);
 		Assert.Equal(42, Player.premium);
 		Assert.Equal(4, Player.ftuePhaseIndex);

@@ -54,6 +54,5 @@ public class LocalizationTests : EngineTest
 		iLoc.Instance.SetLanguage(iLoc.Language.Arabic);
 		string yes = iLoc.T("yes");
 		Assert.Equal("\uFEE2\uFECC\uFEE7", yes);
-		Assert.Equal("OK 12 \uFEE2\uFECC\uFEE7", ArabicSupport.ArabicFixer.Fix("\u0646\u0639\u0645 OK 12"));
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using com.adjust.sdk;
 using com.adjust.sdk.purchase;
 using Newtonsoft.Json.Linq;
 using StandIn;
@@ -50,6 +51,7 @@ public class ShopTests : EngineTest
 		EngineLoop.Run(0.2f);
 		Assert.Same(Item("CASH_A"), bought);
 		Assert.Equal(499, Player.totalIAPSpend);
+		Assert.Single(Adjust.Tracked, e => e.eventToken == "purchase");
 
 		UnityPurchasing.PayNextPurchase();
 		AdjustPurchase.PassNextVerification();
@@ -111,7 +113,7 @@ public class ShopTests : EngineTest
 	{
 		StandInSettings.Section("android")["permissions"] = new JObject { ["android.permission.WRITE_EXTERNAL_STORAGE"] = "granted" };
 		StartWithAds();
-		ScreenManager.Instance.ShowBuyCashScreen();
+		GameObject.Find("AddButton").SendMessage("OnClick");
 		EngineLoop.Step();
 		Assert.Equal("POCKET CHANGE BUCKS PACK", Text("ShopItemButton01/TitleLabel"));
 		Assert.Equal("9,000,000", Text("ShopItemButton06/CostLabel"));

@@ -121,8 +121,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static int TotalPlayingTweens() { return _tweens.Count(t => !t.Killed); }
-        public static void KillAll(bool complete = false) { foreach (var t in _tweens.ToList()) t.Kill(complete); }
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {

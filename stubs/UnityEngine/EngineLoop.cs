@@ -29,7 +29,7 @@ namespace UnityEngine
         /// <summary>Raised by Reset, so stand-ins can drop what they keep.</summary>
         public static event Action Resetting;
 
-        class InvokeState { public MonoBehaviour Owner; public string Method; public float Due; public float Repeat; public int Frame; }
+        class InvokeState { public MonoBehaviour Owner; public string Method; public float Due; public int Frame; }
 
         public static void Step(float dt = FrameTime)
         {
@@ -50,7 +50,7 @@ namespace UnityEngine
             {
                 if (inv.Owner == null) { _invokes.Remove(inv); continue; }
                 if (Time.time < inv.Due || Time.frameCount <= inv.Frame) continue;
-                if (inv.Repeat > 0f) inv.Due += inv.Repeat; else _invokes.Remove(inv);
+                _invokes.Remove(inv);
                 var m = Messages.Find(inv.Owner.GetType(), inv.Method, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + inv.Owner.GetType().Name + "." + inv.Method + " couldn't be called.");
                 else Messages.Run(inv.Owner, m, null);
@@ -250,9 +250,9 @@ namespace UnityEngine
         }
 
         // ---- Invoke --------------------------------------------------------------------------
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            _invokes.Add(new InvokeState { Owner = owner, Method = method, Due = Time.time + delay, Repeat = repeat, Frame = Time.frameCount });
+            _invokes.Add(new InvokeState { Owner = owner, Method = method, Due = Time.time + delay, Frame = Time.frameCount });
         }
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {

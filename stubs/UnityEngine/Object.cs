@@ -37,7 +37,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { EngineLoop.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { EngineLoop.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target is Component c ? c.gameObject : target as GameObject;
@@ -165,7 +164,6 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) { return EngineLoop.Find(name); }
-        public static GameObject FindWithTag(string t) { return EngineLoop.AllActive().FirstOrDefault(g => g.tag == t); }
     }
 
     public class Component : Object
@@ -215,15 +213,11 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName, 0).Invoke(this, null)); }
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c.Root == routine); }
         public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, c => c == routine); }
-        public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
 
-        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
+        public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time); }
         public void CancelInvoke() { EngineLoop.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { EngineLoop.CancelInvoke(this, methodName); }
         public bool IsInvoking(string methodName) { return EngineLoop.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>Finds and calls methods by name, as Unity's messages and Invoke do (private ones too).</summary>

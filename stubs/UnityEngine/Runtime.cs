@@ -45,8 +45,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { _pressed.Add(key); }
         internal static void BeginFrame() { _up = new HashSet<KeyCode>(_pressed); _pressed.Clear(); }
         public static bool GetKeyUp(KeyCode key) { return _up.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return _up.Contains(key); }
-        public static bool GetKey(KeyCode key) { return false; }
     }
 
     public static class Debug
@@ -56,7 +54,6 @@ namespace UnityEngine
         static void Write(string kind, object message) { if (!Quiet) Console.Error.WriteLine("[" + kind + "] " + message); }
         public static void Log(object message) { Write("Log", message); }
         public static void Log(object message, Object context) { Write("Log", message); }
-        public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogWarning(object message, Object context) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
@@ -136,7 +133,7 @@ namespace UnityEngine
         internal static void Load()
         {
             var path = FilePath;
-            _values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(path)) : new Dictionary<string, JToken>();
+            _values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(path), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) : new Dictionary<string, JToken>();
             _dirty = false;
         }
         internal static void Flush() { if (_dirty) Save(); }
@@ -193,8 +190,6 @@ namespace UnityEngine
     {
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         /// <summary>Stand-in only: marks the operation done and tells its listeners.</summary>
         public void Complete() { isDone = true; completed?.Invoke(this); }
@@ -212,7 +207,6 @@ namespace UnityEngine
             _layers.Add(layerName);
             return _layers.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < _layers.Count ? _layers[layer] : string.Empty; }
     }
 
     public class Texture : Object
@@ -233,7 +227,6 @@ namespace UnityEngine
     {
         [SerializeField] Material m_Material;
         public bool enabled = true;
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
         public Material material { get { return m_Material ?? (m_Material = new Material { name = name }); } set { m_Material = value; } }
     }
 
@@ -315,7 +308,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             return JsonConvert.DeserializeObject(json, type, Settings);
         }
-        public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, Settings); }
         public static string ToJson(object obj, bool prettyPrint = false)
         {
             return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);

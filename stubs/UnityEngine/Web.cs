@@ -16,7 +16,6 @@ namespace UnityEngine
     public static class WWW
     {
         public static string EscapeURL(string s) { return System.Web.HttpUtility.UrlEncode(s ?? string.Empty); }
-        public static string UnEscapeURL(string s) { return System.Web.HttpUtility.UrlDecode(s ?? string.Empty); }
     }
 
     public class WWWForm
@@ -53,10 +52,10 @@ namespace UnityEngine
             return null;
         }
 
-        public static Task<(long code, byte[] body, string error, Dictionary<string, string> headers)> Send(string method, string url, byte[] body, string contentType, Dictionary<string, string> headers)
+        public static Task<(long code, byte[] body, string error)> Send(string method, string url, byte[] body, string contentType, Dictionary<string, string> headers)
         {
             var target = Resolve(url);
-            if (target == null) return Task.FromResult((0L, new byte[0], "Cannot resolve destination host", new Dictionary<string, string>()));
+            if (target == null) return Task.FromResult((0L, new byte[0], "Cannot resolve destination host"));
             return Task.Run(async () =>
             {
                 try
@@ -66,10 +65,9 @@ namespace UnityEngine
                     foreach (var h in headers) req.Headers.TryAddWithoutValidation(h.Key, h.Value);
                     var resp = await Client.SendAsync(req);
                     var bytes = await resp.Content.ReadAsByteArrayAsync();
-                    var respHeaders = resp.Headers.Concat(resp.Content.Headers).ToDictionary(h => h.Key, h => string.Join(",", h.Value), StringComparer.OrdinalIgnoreCase);
-                    return ((long)resp.StatusCode, bytes, (string)null, respHeaders);
+                    return ((long)resp.StatusCode, bytes, (string)null);
                 }
-                catch (Exception e) { return (0L, new byte[0], e.Message, new Dictionary<string, string>()); }
+                catch (Exception e) { return (0L, new byte[0], e.Message); }
             });
         }
     }
@@ -90,7 +88,6 @@ namespace UnityEngine.Experimental.Networking
     public class UnityWebRequest : IDisposable
     {
         readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
-        Dictionary<string, string> _responseHeaders = new Dictionary<string, string>();
         AsyncOperation _op;
 
         public string url { get; set; }
@@ -102,7 +99,6 @@ namespace UnityEngine.Experimental.Networking
         public bool isDone { get { return _op != null && _op.isDone; } }
         /// <summary>A failure to reach the server; an HTTP error status is isHttpError.</summary>
         public bool isError { get { return isDone && error != null; } }
-        public bool isNetworkError { get { return isError; } }
         public bool isHttpError { get { return isDone && responseCode >= 400; } }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -117,7 +113,6 @@ namespace UnityEngine.Experimental.Networking
         }
 
         public void SetRequestHeader(string name, string value) { _headers[name] = value; }
-        public string GetResponseHeader(string name) { return _responseHeaders.TryGetValue(name, out var v) ? v : null; }
 
         public AsyncOperation Send() { return SendWebRequest(); }
         public AsyncOperation SendWebRequest()
@@ -130,7 +125,6 @@ namespace UnityEngine.Experimental.Networking
                 var r = t.Result;
                 responseCode = r.code;
                 error = r.error;
-                _responseHeaders = r.headers;
                 if (downloadHandler != null) downloadHandler.data = r.body;
                 _op.Complete();
             }));
