@@ -371,10 +371,9 @@ public class AWSManager : TTMonoBehaviour
 
                 string subscriptionArn = responseObject.Response.SubscriptionArn;
                 Logger.Debug("Subscription " + subscriptionArn + " created for endpoint " + platformEndpointArn + " on topic " + topicArn);
-                // The record stores the endpoint current when the response arrives, not the
-                // platformEndpointArn passed in; the two differ only if re-registration happened
-                // in between.
-                SubscriptionRecords.Add(_snsPlatformEndpointArn, topicArn, subscriptionArn);
+                // The record stores the endpoint the subscription was made for, even if the device
+                // re-registered in between.
+                SubscriptionRecords.Add(platformEndpointArn, topicArn, subscriptionArn);
             }
         );
     }
@@ -425,15 +424,18 @@ public class AWSManager : TTMonoBehaviour
 
                     if (createPlatformEndpointResponseObject.Exception != null)
                     {
-                        // Only ArgumentNullException is logged, and only when its message differs
-                        // from the baseStream one. All other failures return silently and leave
-                        // any previous endpoint ARN in place.
+                        // Every failure is logged but an ArgumentNullException with the baseStream
+                        // message. Failures leave any previous endpoint ARN in place.
                         if(createPlatformEndpointResponseObject.Exception is ArgumentNullException)
                         {
                             if(!createPlatformEndpointResponseObject.Exception.Message.StartsWith("Argument cannot be null.\nParameter name: baseStream"))
                             {
                                 Logger.Exception(createPlatformEndpointResponseObject.Exception);
                             }
+                        }
+                        else
+                        {
+                            Logger.Exception(createPlatformEndpointResponseObject.Exception);
                         }
                         return;
                     }

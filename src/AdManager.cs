@@ -194,10 +194,10 @@ public class AdManager : MonoBehaviour
         // showing.
         _onCompleteCallback = callback;
         // The limit comes from a per-session runtime variable but is compared to a daily counter.
-        // With a limit of 20, a 21st ad is allowed because the check is "<=".
+        // With a limit of 20, the 20th ad is the last one allowed.
         _maxAdsAllowed = TTRuntime.Instance.Variables.maxWatchToEarnPerSession;
 
-        if(UserDataManager.Instance.userData.adsWatchedToday <= _maxAdsAllowed)
+        if(UserDataManager.Instance.userData.adsWatchedToday < _maxAdsAllowed)
         {
             if(Supersonic.Agent.isRewardedVideoAvailable())
             {

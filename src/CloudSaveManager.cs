@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using Parse;
 using System.Collections;
 using UnityEngine;
@@ -57,8 +58,8 @@ public class CloudSaveManager : MonoBehaviour
 			
 			if (_isSaveQueued)
             {
-                SaveUserData();
                 _isSaveQueued = false;
+                SaveUserData();
             }
 			
 			// Restarts itself instead of looping, so each cycle runs its own fresh 30-second wait.
@@ -71,18 +72,28 @@ public class CloudSaveManager : MonoBehaviour
     {
         // Reset here so a forced save also pushes back the next timed flush.
         _secsCounted = 0;
+        string userData = JsonConvert.SerializeObject(UserDataManager.Instance.userData.GenerateRecord());
 
         if (UserDataManager.Instance.userData.parseObjectId != null)
         {
             var query = ParseObject.GetQuery("UserDataManager");
             query.GetAsync(UserDataManager.Instance.userData.parseObjectId).ContinueWith(t => {
+                if (t.IsFaulted)
+                {
+                    // Queued again, so the next check retries the save.
+                    Logger.Exception(t.Exception);
+                    _isSaveQueued = true;
+                    return;
+                }
                 ParseObject myParseObject = t.Result;
+                myParseObject["userData"] = userData;
                 myParseObject.SaveAsync();
             });
         }
         else
         {
 			ParseObject myParseObject = new ParseObject("UserDataManager");
+			myParseObject["userData"] = userData;
 			myParseObject.SaveAsync().ContinueWith(t =>
            	{
                 // Runs on a continuation after the first save, so the id stays null until the save
@@ -95,6 +106,7 @@ public class CloudSaveManager : MonoBehaviour
 	public void Suspend()
 	{
 		_isSavingAllowed = false;
+		StopAllCoroutines();
 	}
 	
 	public void Resume()

@@ -16,10 +16,11 @@ public class DebugEmail : MonoBehaviour
 
   /// <summary>
   /// Subscribes before asking for the screenshot, so the callback is in place when the screenshot
-  /// arrives.
+  /// arrives; a second click before then does not subscribe it twice.
   /// </summary>
   public void OnEmailClick()
   {
+    SA_Singleton<SA_ScreenShotMaker>.Instance.OnScreenshotReady -= OnEmailReady;
     SA_Singleton<SA_ScreenShotMaker>.Instance.OnScreenshotReady += OnEmailReady;
     SA_Singleton<SA_ScreenShotMaker>.Instance.GetScreenshot();
   }

@@ -246,9 +246,9 @@ public class FacebookManager : TTMonoBehaviour {
             if (data.ContainsKey("age_range"))
             {
                 IDictionary<string, object> ageData = (IDictionary<string, object>)data["age_range"];
-                // Assumes "min" is present and boxed as long; a missing key or other numeric type
-                // throws here.
-                _graphData.minAge = (long)ageData["min"];
+                // A range may give only its upper bound; "min" is boxed as long.
+                if (ageData.ContainsKey("min"))
+                    _graphData.minAge = (long)ageData["min"];
             }
             if (data.ContainsKey("gender"))
                 _graphData.gender = data["gender"].ToString();
@@ -358,6 +358,10 @@ public class FacebookManager : TTMonoBehaviour {
         {
             FB.LogOut();
         }
+
+        // Forgets the cached id, so the next launch does not log in again.
+        PlayerPrefs.DeleteKey(PlayerPrefKeys.FacebookId);
+        PlayerPrefs.Save();
 
         PopupButton okayButton = new PopupButton((LocalizationKey)"OKAY", null, string.Empty, default(Color));
         ScreenManager.Instance.CreateMiniPopup(iLoc.T("lblLoggedOutOfFacebook", null), okayButton);

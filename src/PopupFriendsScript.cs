@@ -129,6 +129,7 @@ public class PopupFriendsScript : MonoBehaviour
         });           
         
         while (!queryTask.IsCompleted) yield return null;
+        if (queryTask.IsFaulted) Logger.Exception(queryTask.Exception);
 
         if (foundObject != null)
         {    

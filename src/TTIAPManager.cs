@@ -80,20 +80,12 @@ public class TTIAPManager : MonoBehaviour {
 				testProducts.Add(new CrossPlatformProduct(productId, productId, productId, ProductType.Consumable));
 			}
 
-			// AttemptPurchase calls Initialize again when not yet initialised: the purchase handlers
-			// are taken off first so they are never added twice; the two set up here stack.
-			DravaRioSDK.OnPurchasingInitialized += delegate (IStoreController controller) {
-				_logger.Debug("Purchasing OnPurchasingInitialized");
-				_controller = controller;
-				_isInitialized = true;
-			};
-			
-			DravaRioSDK.OnPurchasingInitializeFailure += delegate (string reason) {
-				_logger.Error("Purchasing OnInitializeFailed: " + reason);
-                
-                ScreenManager.Instance.CreateMiniPopup(iLoc.T("ERROR INITIALIZING UNITY IAP. PLEASE RESTART THE APP."), new PopupButton("OKAY"));
-                _isInitialized = false;
-			};
+			// AttemptPurchase calls Initialize again when not yet initialised: the handlers are taken
+			// off first so they are never added twice.
+			DravaRioSDK.OnPurchasingInitialized -= this.OnPurchasingInitialized;
+			DravaRioSDK.OnPurchasingInitializeFailure -= this.OnPurchasingInitializeFailure;
+			DravaRioSDK.OnPurchasingInitialized += this.OnPurchasingInitialized;
+			DravaRioSDK.OnPurchasingInitializeFailure += this.OnPurchasingInitializeFailure;
 
 			DravaRioSDK.OnProductPurchaseSuccess -= this.OnProductPurchaseSuccess;
 			DravaRioSDK.OnProductPurchaseFailed -= this.OnProductPurchaseFailed;
@@ -105,6 +97,19 @@ public class TTIAPManager : MonoBehaviour {
 				
 			DravaRioSDK.Instance.InitPurchasing(testProducts, true);
 		}
+	}
+
+	private void OnPurchasingInitialized(IStoreController controller) {
+		_logger.Debug("Purchasing OnPurchasingInitialized");
+		_controller = controller;
+		_isInitialized = true;
+	}
+
+	private void OnPurchasingInitializeFailure(string reason) {
+		_logger.Error("Purchasing OnInitializeFailed: " + reason);
+        
+        ScreenManager.Instance.CreateMiniPopup(iLoc.T("ERROR INITIALIZING UNITY IAP. PLEASE RESTART THE APP."), new PopupButton("OKAY"));
+        _isInitialized = false;
 	}
 
 	/// <summary>
@@ -154,12 +159,11 @@ public class TTIAPManager : MonoBehaviour {
         {
             OnPurchaseFail("Purchase could not be verified.");
         }
-        else
+        else if (UnlockProduct(product.definition.id))
         {
-            UnlockProduct(product.definition.id);
             StoreItem item = StoreItemManager.Instance.GetStoreItemByProductId(product.definition.id);
             // Assumes the product id maps to a store item. A null item would throw here, after
-            // UnlockProduct has already run.
+            // UnlockProduct has already run. A rejected unlock records no spend.
             UserDataManager.Instance.userData.totalIAPSpend += item.costUsd;
 							
 			if(FacebookManager.Instance != null) {
@@ -231,13 +235,13 @@ public class TTIAPManager : MonoBehaviour {
 		}
 	}
 
-	// Helper method to initiate the recording of a purchase completion
-	void UnlockProduct(string productId) {
+	// Helper method to initiate the recording of a purchase completion; false when rejected
+	bool UnlockProduct(string productId) {
 		// A verified product that differs from the last one requested is rejected, so an
 		// overlapping or stale purchase cannot grant the wrong item.
 		if (productId != _lastProductId) {
 			OnPurchaseFail("Store item is out of sync for " + productId + " vs " + _lastProductId + ", purchase failed. :(");
-			return;
+			return false;
 		}
 
 		string itemId = _lastStoreItemId;
@@ -245,23 +249,24 @@ public class TTIAPManager : MonoBehaviour {
 
         if (IAPSuccessCallback == null) {
             OnPurchaseFail ("No success callback for item " + itemId);
-            return;
+            return false;
         }
         
         StoreItemManager mgr = StoreItemManager.Instance;
 	    if (mgr == null) {
 	        OnPurchaseFail("Store Manager is null for" + itemId + ", purchase failed. :(");
-	        return;
+	        return false;
 	    }
 	    
 	    StoreItem item = mgr.GetStoreItemById(itemId);
         if (item == null) {
             OnPurchaseFail("Store item is null for " + itemId + ", purchase failed. :(");
-            return;
+            return false;
         }
 
 		InputThief.Instance.Deactivate(true);
         IAPSuccessCallback(item);
+        return true;
 	}
 	
 	/// <summary>
@@ -315,9 +320,8 @@ public class TTIAPManager : MonoBehaviour {
 			if (item != null) {
 				if (item.costUsd > 0) {
 					_logger.Warning ("Failed to localize price on " + productId);
-					// costUsd is stored in cents, so 499 formats as 4.99 in the device's current
-					// culture currency format, which may not be dollars.
-					toReturn = (item.costUsd / 100.0d).ToString("C");
+					// costUsd is stored in cents, so 499 formats as $4.99 whatever the device's culture.
+					toReturn = (item.costUsd / 100.0d).ToString("C", System.Globalization.CultureInfo.GetCultureInfo("en-US"));
 				}
 			}
 		}

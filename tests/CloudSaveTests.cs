@@ -31,9 +31,11 @@ public class CloudSaveTests : EngineTest
 
 		Restart();
 		Assert.Equal(id, Player.parseObjectId);
+		Player.cash = 1234;
 		CloudSaveManager.Instance.DoCloudSave(true);
 		EngineLoop.Run(31f);
 		Assert.Equal(new[] { id }, SavedIds());
+		Assert.Contains("\"cash\":1234", ParseObject.GetQuery("UserDataManager").GetAsync(id).Result.Get<string>("userData"));
 	}
 
 	[Fact]

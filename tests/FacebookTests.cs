@@ -58,6 +58,26 @@ public class FacebookTests : EngineTest
 	}
 
 	[Fact]
+	public void AnAgeRangeWithoutAMinimumStillLogsInAndALogoutStaysOutAfterARestart()
+	{
+		StandInSettings.Root["facebook"]["user"]["age_range"] = new JObject { ["max"] = 17 };
+		var events = new List<string>();
+		FacebookManager.OnFacebookLogin += (id, token) => events.Add("login " + id);
+		Boot();
+		Facebook.AttemptLogin();
+		EngineLoop.Step();
+		Assert.Equal(new[] { "login 1001" }, events);
+		Assert.Null(Facebook.graphData.minAge);
+		Assert.Equal("1001", FacebookManager.CachedFacebookId);
+
+		Facebook.Logout();
+		Restart();
+		EngineLoop.Run(0.2f);
+		Assert.False(FB.IsLoggedIn);
+		Assert.Equal("", FacebookManager.CachedFacebookId);
+	}
+
+	[Fact]
 	public void InviteAndShareHoldInputUntilFacebookAnswersAndLogoutSaysSo()
 	{
 		Boot();

@@ -87,13 +87,13 @@ public class ShopTests : EngineTest
 		EngineLoop.Step();
 		Assert.Empty(results);
 
-		Player.adsWatchedToday = 20;
+		Player.adsWatchedToday = 19;
 		AdManager.Instance.ShowVideoAd(ok => results.Add(ok));
 		EngineLoop.Run(1f);
 		Assert.Equal(0f, Time.timeScale);
 		EngineLoop.Run(4f);
 		Assert.Equal(new[] { true }, results);
-		Assert.Equal(21, Player.adsWatchedToday);
+		Assert.Equal(20, Player.adsWatchedToday);
 		Assert.Equal(1f, Time.timeScale);
 
 		AdManager.Instance.ShowVideoAd(ok => results.Add(ok));
