@@ -58,7 +58,9 @@ public class LocalizedStringConverter : JsonConverter {
 	// read from json
 	public override object ReadJson(JsonReader reader, 
 									Type objectType, object existingValue, JsonSerializer serializer) {
-		// Only string tokens are accepted; a JSON null or a number throws.
+		// A JSON null reads as null; any other token but a string throws.
+		if (reader.TokenType == JsonToken.Null)
+			return null;
 		if (reader.TokenType != JsonToken.String)
 			throw new JsonSerializationException();
 		

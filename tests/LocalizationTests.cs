@@ -55,4 +55,13 @@ public class LocalizationTests : EngineTest
 		string yes = iLoc.T("yes");
 		Assert.Equal("\uFEE2\uFECC\uFEE7", yes);
 	}
+
+	[Fact]
+	public void NullLocalizedStringsReadBackAsNull()
+	{
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(new[] { null, new LocalizedString("yes") });
+		var read = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalizedString[]>(json);
+		Assert.Null(read[0]);
+		Assert.Equal("yes", (string)read[1]);
+	}
 }
