@@ -292,10 +292,9 @@ public class LiveEventScreenScript : MonoBehaviour
         {
             // We're out of Events!
             ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_MAINMENU);
+            return;
         }
 
-        // The phase-two check runs even after the no-events branch above has started the switch to
-        // the main menu.
         if (TimedSeasonManager.InLiveSeasonScreenPhaseTwo)
         {
             TransitionToScreenOneInstant();
@@ -641,7 +640,8 @@ public class LiveEventScreenScript : MonoBehaviour
                 NotificationManager.Instance.KillNotificationById(localEnergyIndex);
                 PlayerPrefs.SetInt(PlayerPrefKeys.CurLocalEnergyNotifIndex, newNotif.id);
             }
-            Logger.Info("Energy is less than 10, scheduling local notif for " + newNotif.scheduleTime + ", id=" + newNotif.id, "cyan");
+            if (newNotif != null)
+                Logger.Info("Energy is less than 10, scheduling local notif for " + newNotif.scheduleTime + ", id=" + newNotif.id, "cyan");
         }
 
         HUDScript.Instance.DoHUDUpdate();
