@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using com.adjust.sdk;
 using DravaRio;
@@ -128,6 +129,43 @@ public class DravaRioSDKTests : EngineTest
 		Assert.Equal(string.Empty, StartSdk().Tpdid);
 	}
 
+	sealed class ErrorPageServer : LoopbackHttpServer
+	{
+		protected override (int, string) Answer(HttpListenerRequest request) { return (502, "<html>Bad Gateway</html>"); }
+	}
+
+	[Fact]
+	public void RegistrationIsReportedOnceAndAnErrorPageFromTheServerLeavesTheSdkRunning()
+	{
+		int completed = 0;
+		DravaRioSDK.OnDeviceRegistrationComplete += response => completed++;
+		StartSdk();
+		Assert.Equal(1, completed);
+
+		using (var errorPage = new ErrorPageServer())
+		{
+			PlayerPrefs.DeleteAll();
+			StandInSettings.Section("web")["hosts"] = new JObject { ["registration.dravario.example"] = errorPage.Address };
+			Relaunch();
+			Assert.Equal(string.Empty, StartSdk().Tpdid);
+			Assert.Equal(2, completed);
+		}
+	}
+
+	[Fact]
+	public void ResourceChangesReachLateSubscribersAndNotRemovedOnes()
+	{
+		var sdk = StartSdk();
+		int removed = 0, late = 0;
+		Action onRemoved = () => removed++, onLate = () => late++;
+		DravaRioSDK.OnResourcesChanged += onRemoved;
+		DravaRioSDK.OnResourcesChanged -= onRemoved;
+		sdk.PlayerID = "player-1";
+		DravaRioSDK.OnResourcesChanged += onLate;
+		EngineLoop.Run(1f);
+		Assert.Equal((0, 1), (removed, late));
+	}
+
 	[Fact]
 	public void PermissionAnswersMarkOnlyPermanentDenialsAsNeverAskAgain()
 	{
@@ -154,8 +192,14 @@ public class DravaRioSDKTests : EngineTest
 		var sdk = StartSdk();
 		sdk.PlayerID = "player-1";
 		AdsPlacement reward = null;
-		Action<AdsPlacement> onReward = placement => reward = placement;
+		int opened = 0, rewards = 0;
+		Action onOpened = () => opened++;
+		Action<AdsPlacement> onReward = placement => reward = placement, onOtherReward = placement => rewards++;
 		DravaRioSDK.OnRewardedVideoAdReward += onReward;
+		// Each subscription hears an ad once, and the ad is tracked once.
+		DravaRioSDK.OnRewardedVideoAdReward += onOtherReward;
+		DravaRioSDK.OnRewardedVideoAdOpened += onOpened;
+		DravaRioSDK.OnRewardedVideoAdOpened += onOpened;
 		try
 		{
 			sdk.InitRewardedVideoAd("player-1");
@@ -164,11 +208,24 @@ public class DravaRioSDKTests : EngineTest
 			Assert.True(sdk.ShowRewardedVideoAd("double_cash", "shop"));
 			Assert.True(EngineLoop.RunUntil(() => reward != null));
 			Assert.Equal(("double_cash", "Virtual Item", 1), (reward.PlacementName, reward.RewardName, reward.RewardAmount));
-			Assert.Contains(Adjust.Tracked, e => e.eventToken == "adcomplete");
+			Assert.Equal((2, 1), (opened, rewards));
+			Assert.Single(Adjust.Tracked, e => e.eventToken == "adcomplete");
+			Assert.Single(Adjust.Tracked, e => e.eventToken == "adview");
 			Assert.Contains(SwrveComponent.Instance.SDK.Sent, e => e.Value.ContainsKey("has_watched_ad"));
 			EngineLoop.Run(1f);
 			Assert.False(sdk.ShowInterstitialAd("interstitial"));
+
+			// The listener left still hears the next ad.
+			DravaRioSDK.OnRewardedVideoAdReward -= onReward;
+			Assert.True(EngineLoop.RunUntil(() => sdk.RewardedAdReady) && sdk.ShowRewardedVideoAd("double_cash", "shop"));
+			Assert.True(EngineLoop.RunUntil(() => rewards == 2));
 		}
-		finally { DravaRioSDK.OnRewardedVideoAdReward -= onReward; }
+		finally
+		{
+			DravaRioSDK.OnRewardedVideoAdReward -= onReward;
+			DravaRioSDK.OnRewardedVideoAdReward -= onOtherReward;
+			DravaRioSDK.OnRewardedVideoAdOpened -= onOpened;
+			DravaRioSDK.OnRewardedVideoAdOpened -= onOpened;
+		}
 	}
 }

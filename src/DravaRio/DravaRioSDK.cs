@@ -260,7 +260,7 @@ namespace DravaRio
                 TPDeviceInfo.SetDeviceInfo();
 
                 //Register for our device registration completed calllback - this will always be called, even if an error occurs
-                OnDeviceRegistrationComplete += OnDeviceRegistrationComplete;
+                OnDeviceRegistrationComplete += response => _pendingRegistration = false;
                 //Begin device registration...
                 RegisterDevice();
                 StartCoroutine(InternalInitializeRoutine());
@@ -481,26 +481,34 @@ namespace DravaRio
         {
             add
             {
+                SupersonicEvents.onRewardedVideoInitFailEvent -= Internal_OnRewaredVideoInitFailure;
                 SupersonicEvents.onRewardedVideoInitFailEvent += Internal_OnRewaredVideoInitFailure;
                 _onRewaredVideoInitFailure += value;
             }
             remove
             {
-                SupersonicEvents.onRewardedVideoInitFailEvent -= Internal_OnRewaredVideoInitFailure;
                 _onRewaredVideoInitFailure -= value;
+                if (_onRewaredVideoInitFailure == null)
+                {
+                    SupersonicEvents.onRewardedVideoInitFailEvent -= Internal_OnRewaredVideoInitFailure;
+                }
             }
         }
         public static event Action OnRewardedVideoAdOpened
         {
             add
             {
+                SupersonicEvents.onRewardedVideoAdOpenedEvent -= Internal_OnRewardedVideoAdOpened;
                 SupersonicEvents.onRewardedVideoAdOpenedEvent += Internal_OnRewardedVideoAdOpened;
                 _onRewardedVideoAdOpened += value;
             }
             remove
             {
-                SupersonicEvents.onRewardedVideoAdOpenedEvent -= Internal_OnRewardedVideoAdOpened;
                 _onRewardedVideoAdOpened -= value;
+                if (_onRewardedVideoAdOpened == null)
+                {
+                    SupersonicEvents.onRewardedVideoAdOpenedEvent -= Internal_OnRewardedVideoAdOpened;
+                }
             }
         }
         public static event Action OnRewardedVideoAdClosed
@@ -522,26 +530,34 @@ namespace DravaRio
         {
             add
             {
+                SupersonicEvents.onVideoEndEvent -= Internal_OnRewardedVideoEnd;
                 SupersonicEvents.onVideoEndEvent += Internal_OnRewardedVideoEnd;
                 _onRewardedVideoEnd += value;
             }
             remove
             {
-                SupersonicEvents.onVideoEndEvent -= Internal_OnRewardedVideoEnd;
                 _onRewardedVideoEnd -= value;
+                if (_onRewardedVideoEnd == null)
+                {
+                    SupersonicEvents.onVideoEndEvent -= Internal_OnRewardedVideoEnd;
+                }
             }
         }
         public static event Action<AdsPlacement> OnRewardedVideoAdReward
         {
             add
             {
+                SupersonicEvents.onRewardedVideoAdRewardedEvent -= Internal_OnRewardedVideoAdReward;
                 SupersonicEvents.onRewardedVideoAdRewardedEvent += Internal_OnRewardedVideoAdReward;
                 _onRewardedVideoAdReward += value;
             }
             remove
             {
-                SupersonicEvents.onRewardedVideoAdRewardedEvent -= Internal_OnRewardedVideoAdReward;
                 _onRewardedVideoAdReward -= value;
+                if (_onRewardedVideoAdReward == null)
+                {
+                    SupersonicEvents.onRewardedVideoAdRewardedEvent -= Internal_OnRewardedVideoAdReward;
+                }
             }
         }
 
@@ -550,26 +566,34 @@ namespace DravaRio
         {
             add
             {
+                SupersonicEvents.onInterstitialInitSuccessEvent -= Internal_OnInterstitialAdInitSuccess;
                 SupersonicEvents.onInterstitialInitSuccessEvent += Internal_OnInterstitialAdInitSuccess;
                 _onInterstitialAdInitSuccess += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialInitSuccessEvent -= Internal_OnInterstitialAdInitSuccess;
                 _onInterstitialAdInitSuccess -= value;
+                if (_onInterstitialAdInitSuccess == null)
+                {
+                    SupersonicEvents.onInterstitialInitSuccessEvent -= Internal_OnInterstitialAdInitSuccess;
+                }
             }
         }
         public static event Action<AdsError> OnInterstitialAdInitFailed
         {
             add
             {
+                SupersonicEvents.onInterstitialInitFailedEvent -= Internal_OnInterstitialInitFailed;
                 SupersonicEvents.onInterstitialInitFailedEvent += Internal_OnInterstitialInitFailed;
                 _onInterstitialInitFailed += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialInitFailedEvent -= Internal_OnInterstitialInitFailed;
                 _onInterstitialInitFailed -= value;
+                if (_onInterstitialInitFailed == null)
+                {
+                    SupersonicEvents.onInterstitialInitFailedEvent -= Internal_OnInterstitialInitFailed;
+                }
             }
         }
         public static event Action OnInterstitialAdReady
@@ -581,39 +605,51 @@ namespace DravaRio
         {
             add
             {
+                SupersonicEvents.onInterstitialLoadFailedEvent -= Internal_OnInterstitialAdLoadFailed;
                 SupersonicEvents.onInterstitialLoadFailedEvent += Internal_OnInterstitialAdLoadFailed;
                 _onInterstitialAdLoadFailed += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialLoadFailedEvent -= Internal_OnInterstitialAdLoadFailed;
                 _onInterstitialAdLoadFailed -= value;
+                if (_onInterstitialAdLoadFailed == null)
+                {
+                    SupersonicEvents.onInterstitialLoadFailedEvent -= Internal_OnInterstitialAdLoadFailed;
+                }
             }
         }
         public static event Action OnInterstitialAdShowSuccess
         {
             add
             {
+                SupersonicEvents.onInterstitialShowSuccessEvent -= Internal_OnInterstitialAdShowSuccess;
                 SupersonicEvents.onInterstitialShowSuccessEvent += Internal_OnInterstitialAdShowSuccess;
                 _onInterstitialAdShowSuccess += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialShowSuccessEvent -= Internal_OnInterstitialAdShowSuccess;
                 _onInterstitialAdShowSuccess -= value;
+                if (_onInterstitialAdShowSuccess == null)
+                {
+                    SupersonicEvents.onInterstitialShowSuccessEvent -= Internal_OnInterstitialAdShowSuccess;
+                }
             }
         }
         public static event Action<AdsError> OnInterstitialAdShowFailed
         {
             add
             {
+                SupersonicEvents.onInterstitialShowFailedEvent -= Internal_OnInterstitialAdShowFailed;
                 SupersonicEvents.onInterstitialShowFailedEvent += Internal_OnInterstitialAdShowFailed;
                 _onInterstitialAdShowFailed += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialShowFailedEvent -= Internal_OnInterstitialAdShowFailed;
                 _onInterstitialAdShowFailed -= value;
+                if (_onInterstitialAdShowFailed == null)
+                {
+                    SupersonicEvents.onInterstitialShowFailedEvent -= Internal_OnInterstitialAdShowFailed;
+                }
             }
         }
         public static event Action OnInterstitialAdOpen
@@ -625,26 +661,34 @@ namespace DravaRio
         {
             add
             {
+                SupersonicEvents.onInterstitialCloseEvent -= Internal_OnInterstitialAdClose;
                 SupersonicEvents.onInterstitialCloseEvent += Internal_OnInterstitialAdClose;
                 _onInterstitialAdClose += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialCloseEvent -= Internal_OnInterstitialAdClose;
                 _onInterstitialAdClose -= value;
+                if (_onInterstitialAdClose == null)
+                {
+                    SupersonicEvents.onInterstitialCloseEvent -= Internal_OnInterstitialAdClose;
+                }
             }
         }
         public static event Action OnInterstitialAdClick
         {
             add
             {
+                SupersonicEvents.onInterstitialClickEvent -= Internal_OnInterstitialAdClick;
                 SupersonicEvents.onInterstitialClickEvent += Internal_OnInterstitialAdClick;
                 _onInterstitialAdClick += value;
             }
             remove
             {
-                SupersonicEvents.onInterstitialClickEvent -= Internal_OnInterstitialAdClick;
                 _onInterstitialAdClick -= value;
+                if (_onInterstitialAdClick == null)
+                {
+                    SupersonicEvents.onInterstitialClickEvent -= Internal_OnInterstitialAdClick;
+                }
             }
         }
 
@@ -672,13 +716,7 @@ namespace DravaRio
         public static event Action OnResourcesChanged
         {
             add { _onResourcesChanged += value; }
-            remove
-            {
-                if (SwrveComponent.Instance.SDK.ResourcesUpdatedCallback != null)
-                {
-                    SwrveComponent.Instance.SDK.ResourcesUpdatedCallback -= value;
-                }
-            }
+            remove { _onResourcesChanged -= value; }
         }
 
         //Zendesk Support
@@ -807,7 +845,7 @@ namespace DravaRio
                 AdsError a = new AdsError(error.getErrorCode(), error.getDescription());
 				_onInterstitialInitFailed(a);
 			}
-			Instance._attributionTracker.TrackAdEvent(AdEventNames.rewarded_video_init_failure,AdTypes.Interstitial,_adPlacementFlag);
+			Instance._attributionTracker.TrackAdEvent(AdEventNames.interstitial_init_failure,AdTypes.Interstitial,_adPlacementFlag);
         }        
 
         private static Action<AdsError> _onInterstitialAdLoadFailed;
@@ -1483,7 +1521,16 @@ namespace DravaRio
                 SwrveComponent.Instance.SDK.GlobalMessageListener = _crmMessageListener;
                 SwrveComponent.Instance.SDK.GlobalCustomButtonListener = _crmMsgActionListener;
                 SwrveComponent.Instance.SDK.PushNotificationListener = _pushNotifListener;
-                SwrveComponent.Instance.SDK.ResourcesUpdatedCallback += _onResourcesChanged;
+                SwrveComponent.Instance.SDK.ResourcesUpdatedCallback -= Internal_OnResourcesChanged;
+                SwrveComponent.Instance.SDK.ResourcesUpdatedCallback += Internal_OnResourcesChanged;
+            }
+        }
+
+        private static void Internal_OnResourcesChanged()
+        {
+            if (_onResourcesChanged != null)
+            {
+                _onResourcesChanged();
             }
         }
 
@@ -2146,7 +2193,15 @@ namespace DravaRio
                     registrationEndTime = Time.realtimeSinceStartup;
                     //Parse the response as a RegistrationResponse
                     string responseJson = webRequest.downloadHandler.text;
-                    string decodedResponseString = JsonUtility.FromJson<TransmitRegData>(responseJson).DecodedDataAsJsonString;
+                    string decodedResponseString = null;
+                    try
+                    {
+                        decodedResponseString = JsonUtility.FromJson<TransmitRegData>(responseJson).DecodedDataAsJsonString;
+                    }
+                    catch
+                    {
+                        //Not a registration answer, e.g. an error page - handled as an undecodable response below
+                    }
 
 
                     if (string.IsNullOrEmpty(decodedResponseString))
