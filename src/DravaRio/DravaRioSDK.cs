@@ -393,6 +393,15 @@ namespace DravaRio
                     PlayerProperties.knownProperties[kv.Key] = kv.Value;
                 }
             }
+
+            PlayerProperties.PersistKnowProperties();
+            if (SwrveInitiaized)
+            {
+                foreach (KeyValuePair<PlayerProperties.KnownProperties, string> kv in knownProperties)
+                {
+                    Instance.UpdateCRMPlayerProperty(PlayerProperties.KnownPropertiesMap[kv.Key], kv.Value);
+                }
+            }
         }
 
         /// <summary>
@@ -446,6 +455,7 @@ namespace DravaRio
                 }
             }
 
+            PlayerProperties.PersistCustomProperties();
             if (SwrveInitiaized)
             {
                 Instance.UpdateCRMPlayerProperties(customProperties);
