@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using HSMiniJSON;
-using SampleClassLibrary;
 using SwrveUnity.ResourceManager;
 using UnityEngine;
 using UnityEngine.Experimental.Networking;

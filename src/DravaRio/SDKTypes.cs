@@ -3,10 +3,6 @@ global using NativeAndroidPermissionStatus = DravaRio.AndroidPermissionStatus;
 using System;
 using UnityEngine.Purchasing;
 
-namespace SampleClassLibrary {
-	internal static class NamespaceMarker { }
-}
-
 namespace DravaRio {
 	/// <summary>A native dialog: title, message and one or two button labels.</summary>
 	[Serializable]
