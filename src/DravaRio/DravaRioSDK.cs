@@ -8,14 +8,8 @@ using UnityEngine;
 using UnityEngine.Experimental.Networking;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
-using AndroidJSON = com.adjust.sdk.JSON;
-using AndroidJSONClass = com.adjust.sdk.JSONClass;
-using AndroidJSONNode = com.adjust.sdk.JSONNode;
-using Adjust = com.adjust.sdk.Adjust;
-using AdjustAttribution = com.adjust.sdk.AdjustAttribution;
-using ADJPVerificationInfo = com.adjust.sdk.purchase.ADJPVerificationInfo;
-using ADJPVerificationState = com.adjust.sdk.purchase.ADJPVerificationState;
-using AdjustPurchase = com.adjust.sdk.purchase.AdjustPurchase;
+using com.adjust.sdk;
+using com.adjust.sdk.purchase;
 
 namespace DravaRio
 {
@@ -1049,10 +1043,10 @@ namespace DravaRio
 
         private void TrackPushNotifInteraction(string jsonPayload)
         {
-            AndroidJSONClass payload;
+            JSONClass payload;
             try
             {
-                payload = AndroidJSON.Parse(jsonPayload).AsObject;
+                payload = JSON.Parse(jsonPayload).AsObject;
             }
             catch
             {
@@ -1060,7 +1054,7 @@ namespace DravaRio
                 return;
             }
             Dictionary<string, string> payloadStrings = new Dictionary<string, string>();
-            foreach (KeyValuePair<string, AndroidJSONNode> kv in payload)
+            foreach (KeyValuePair<string, JSONNode> kv in payload)
             {
                 payloadStrings.Add(kv.Key, ((string) kv.Value));
             }
