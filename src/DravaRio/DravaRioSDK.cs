@@ -339,7 +339,7 @@ namespace DravaRio
             }
 
             bool hasChangedValue = true;
-            if (PlayerProperties.knownProperties.ContainsKey(knownProperty) == true
+            if (PlayerProperties.knownProperties.ContainsKey(knownProperty)
                 && PlayerProperties.knownProperties[knownProperty].Equals(propertyValue))
             {
                 hasChangedValue = false;
@@ -413,7 +413,7 @@ namespace DravaRio
                 PlayerProperties = new PlayerProperties();
             }
             bool hasChangedValue = true;
-            if(PlayerProperties.customProperties.ContainsKey(customPropertyName) == true
+            if(PlayerProperties.customProperties.ContainsKey(customPropertyName)
                 && PlayerProperties.customProperties[customPropertyName].Equals(propertyValue))
             {
                 hasChangedValue = false;
@@ -921,7 +921,7 @@ namespace DravaRio
 		private static List<EconomyWrapper> _rewardsFlag;
 		public bool ShowRewardedVideoAd(string placementName, string locationInGame = null, List<EconomyWrapper> rewards = null ){
 
-			if (Supersonic.Agent.isRewardedVideoAvailable () == true) {
+			if (Supersonic.Agent.isRewardedVideoAvailable ()) {
 				_adPlacementFlag = placementName;
 				_locationInGameFlag = locationInGame;
 				_rewardsFlag = rewards;
@@ -954,7 +954,7 @@ namespace DravaRio
 
 		public bool ShowInterstitialAd(string placementName, string locationInGame = "", List<EconomyWrapper> rewards = null){
 
-			if (Supersonic.Agent.isInterstitialReady() == true) {
+			if (Supersonic.Agent.isInterstitialReady()) {
 				_adPlacementFlag = placementName;
 				_locationInGameFlag = locationInGame;
 				_rewardsFlag = rewards;
