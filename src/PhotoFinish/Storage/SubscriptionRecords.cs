@@ -59,7 +59,7 @@ namespace PhotoFinish.Storage {
 		public static List<SubscriptionRecord> Get() {
 			List<SubscriptionRecord> records = null;
 
-			if( PlayerPrefs.HasKey( PlayerPrefKeys.SnsSubscriptionInfo ) == true ) {
+			if( PlayerPrefs.HasKey( PlayerPrefKeys.SnsSubscriptionInfo ) ) {
 				var subs = PlayerPrefs.GetString( PlayerPrefKeys.SnsSubscriptionInfo );
 				Logger.Debug( "Loading subscription records: " + subs );
 
