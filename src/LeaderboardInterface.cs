@@ -176,9 +176,9 @@ public class LeaderboardInterface {
 		var leaderboards = new List<Leaderboard>();
 
 		// Find the most recent period among the received leaderboards
-		var maxShard = 0L;
+		var maxPeriodId = 0L;
 		foreach (var rawLeaderboard in rawLeaderboards) {
-			maxShard = Math.Max(maxShard, rawLeaderboard.periodId);
+			maxPeriodId = Math.Max(maxPeriodId, rawLeaderboard.periodId);
 		}
 
 		foreach (var rawLeaderboard in rawLeaderboards) {
@@ -231,12 +231,12 @@ public class LeaderboardInterface {
 
 			// periodId increments during the middle of a week, so if that is the most recent periodId we've seen for
 			// a leaderboard we can safely assume that this leaderboard is for the current week
-			if (rawLeaderboard.periodId == maxShard) {
+			if (rawLeaderboard.periodId == maxPeriodId) {
 				leaderboard.isForCurrentWeek = true;
 			}
-			else if (rawLeaderboard.periodId < (maxShard - 1)) {
+			else if (rawLeaderboard.periodId < (maxPeriodId - 1)) {
 				Logger.Warning(String.Format("Received a leaderboard that was {0} periods old.  Ignoring.",
-											maxShard - rawLeaderboard.periodId));
+											maxPeriodId - rawLeaderboard.periodId));
 				continue;
 			}
 

@@ -122,9 +122,9 @@ public class PopupFriendsScript : MonoBehaviour
         var queryTask = query.FindAsync().ContinueWith(t => 
         {
             IEnumerable<ParseObject> results = t.Result;
-            foreach (var obj in results)
+            foreach (var result in results)
             {
-                foundObject = obj;
+                foundObject = result;
             }
         });           
         

@@ -273,9 +273,9 @@ namespace PhotoFinish.Storage
         DateTime parsedTime = DateTime.Parse(dateString);
         DateTime calculatedTime = parsedTime.AddMinutes(importedTime);
         // SpecifyKind only relabels the time as UTC; the clock value is not converted.
-        DateTime fugitemutc = DateTime.SpecifyKind(calculatedTime, DateTimeKind.Utc);
+        DateTime completionTimeUtc = DateTime.SpecifyKind(calculatedTime, DateTimeKind.Utc);
       
-        record.completionDate = RecordUtils.Serialize(new TTDateTime(fugitemutc));
+        record.completionDate = RecordUtils.Serialize(new TTDateTime(completionTimeUtc));
         inProgressRecords.Add(upgradeId,record);
       }
     }
@@ -324,10 +324,10 @@ namespace PhotoFinish.Storage
 
     private Horse LoadHorseData(int tier)
     {
-      string item = "horse" + tier + ".attr1";
+      string attr1Key = "horse" + tier + ".attr1";
       // The attr1 key shows whether this tier was ever saved; otherwise a default horse of that
       // tier is built.
-      if (PlayerPrefs.HasKey(item))
+      if (PlayerPrefs.HasKey(attr1Key))
       {
         var priorHorse = GetHorseWithAttribs(tier.ToString());
         return priorHorse;
