@@ -108,16 +108,11 @@ public class TTNativeUtils : TTMonoBehaviour {
 	/// A fresh random GUID is returned on every call. It is not persisted.
 	/// </summary>
 	public string GetIDFA() {
-		string toReturn = Guid.NewGuid().ToString();
-
-		return toReturn;
-        
+		return Guid.NewGuid().ToString();
 	}
 	
 	public string GetIDFV() {
-		string toReturn = Guid.NewGuid().ToString();
-		
-		return toReturn;
+		return Guid.NewGuid().ToString();
 	}
 
 	public string GetAndroidId () {

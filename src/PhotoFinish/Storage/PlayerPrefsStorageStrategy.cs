@@ -329,14 +329,12 @@ namespace PhotoFinish.Storage
       // tier is built.
       if (PlayerPrefs.HasKey(attr1Key))
       {
-        var priorHorse = GetHorseWithAttribs(tier.ToString());
-        return priorHorse;
+        return GetHorseWithAttribs(tier.ToString());
       }
       else
       {
         Logger.Debug("<color=green>Getting Default Horse for tier " + tier + "</color>");
-        Horse newHorse = new Horse(tier);
-        return newHorse;
+        return new Horse(tier);
       }
 
     }
