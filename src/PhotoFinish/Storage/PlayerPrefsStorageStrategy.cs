@@ -95,7 +95,7 @@ namespace PhotoFinish.Storage
       //Check for the key in the encrypted system, and otherwise fall back to the old system with its default value
       if (!CryptoPlayerPrefs.HasKey("energy"))
       {
-        record.user.energy = PlayerPrefs.GetInt("energy", 10); //assign from old system
+        record.user.energy = PlayerPrefs.GetInt("energy", ResourceManager.MAX_ENERGY); //assign from old system
       }
       else
       {
