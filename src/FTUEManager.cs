@@ -218,7 +218,7 @@ public class FTUEManager : MonoBehaviour
 
         // The button targets a method by name on this GameObject, so renaming OnInitialPopupClosed
         // breaks the popup callback without a compile error.
-        PopupButton okayButton = new PopupButton((LocalizationKey)"OKAY", this.gameObject, "OnInitialPopupClosed", default(Color));
+        PopupButton okayButton = new PopupButton("OKAY", this.gameObject, "OnInitialPopupClosed");
         string header = "tutPhaseOneTitle";
         string body = "tutPhaseOneBody";
         ScreenManager.Instance.CreateFTUEPopup(header, body, okayButton);
@@ -250,7 +250,7 @@ public class FTUEManager : MonoBehaviour
 
     void ShowFirstRaceCompletePopup()
     {
-        PopupButton okayButton = new PopupButton((LocalizationKey)"OKAY", this.gameObject, "OnFirstRaceCompletePopupClosed", default(Color));
+        PopupButton okayButton = new PopupButton("OKAY", this.gameObject, "OnFirstRaceCompletePopupClosed");
         string header = "tutPhaseTwoTitle";
         string body = "tutPhaseTwoBody";  
         ScreenManager.Instance.CreateFTUEPopup(header, body, okayButton);
@@ -276,7 +276,7 @@ public class FTUEManager : MonoBehaviour
 
     void ShowSecondRaceCompletePopup()
     {
-        PopupButton okayButton = new PopupButton((LocalizationKey)"OKAY", this.gameObject, "OnSecondRaceCompletePopupClosed", default(Color));
+        PopupButton okayButton = new PopupButton("OKAY", this.gameObject, "OnSecondRaceCompletePopupClosed");
         string header = "tutPhaseThreeTitle";
         string body = "tutPhaseThreeBody";
         ScreenManager.Instance.CreateFTUEPopup(header, body, okayButton);
@@ -303,7 +303,7 @@ public class FTUEManager : MonoBehaviour
 
     void ShowGoodLuckPopup()
     {
-        PopupButton okayButton = new PopupButton((LocalizationKey)"OKAY", this.gameObject, "OnGoodLuckPopupClosed", default(Color));
+        PopupButton okayButton = new PopupButton("OKAY", this.gameObject, "OnGoodLuckPopupClosed");
 
         string header = "tutPhaseFourTitle";
         string body = "tutPhaseFourBody";
@@ -349,7 +349,7 @@ public class FTUEManager : MonoBehaviour
 
     private void ShowBreedingPopup()
     {
-        PopupButton continueButton = new PopupButton((LocalizationKey)"OKAY", this.gameObject, "OnBreedingPopupClosed", default(Color));
+        PopupButton continueButton = new PopupButton("OKAY", this.gameObject, "OnBreedingPopupClosed");
 
         var breedingHeaderText = iLoc.T("lblBreeding", null);
         var breedingBodyText = iLoc.T("lblBreedingInfo", null);
@@ -372,8 +372,8 @@ public class FTUEManager : MonoBehaviour
         // Only show once for each new version
         if (UserDataManager.Instance.userData.rateVersion != CurrentBundleVersion.version)
         {
-            PopupButton rateButton = new PopupButton((LocalizationKey)"rateUs5Stars", this.gameObject, "OnShowRateChooseToRate", default(Color));
-            PopupButton feedbackButton = new PopupButton((LocalizationKey)"rateUs14Stars", this.gameObject, "OnShowRateChooseToSendFeedback", default(Color));
+            PopupButton rateButton = new PopupButton("rateUs5Stars", this.gameObject, "OnShowRateChooseToRate");
+            PopupButton feedbackButton = new PopupButton("rateUs14Stars", this.gameObject, "OnShowRateChooseToSendFeedback");
 
             ScreenManager.Instance.CreatePopup(iLoc.T("rateUsTitle", null), iLoc.T("rateUsBody", null), true, rateButton, feedbackButton);
         }
@@ -406,7 +406,7 @@ public class FTUEManager : MonoBehaviour
     {
         if (FacebookManager.Instance.IsLoggedIn())
         {
-            PopupButton yesButton = new PopupButton((LocalizationKey)"YES!", this.gameObject, "InviteFriends", default(Color));
+            PopupButton yesButton = new PopupButton("YES!", this.gameObject, "InviteFriends");
 
             string popupHeaderText = "popupInviteFriendsTitle";
             string popupBodyText = "popupInviteFriends";

@@ -530,8 +530,8 @@ public class LiveEventScreenScript : MonoBehaviour
             if (UserDataManager.Instance.userData.energy < UserDataManager.Instance._activeMission.energycost)
             {			
                 canDoMission = false;
-                PopupButton refillBtn = new PopupButton("RefillNow", gameObject, "OnRefillEnergy", default(Color));
-                PopupButton cancelBtn = new PopupButton("CANCEL", gameObject, null, default(Color));
+                PopupButton refillBtn = new PopupButton("RefillNow", gameObject, "OnRefillEnergy");
+                PopupButton cancelBtn = new PopupButton("CANCEL", gameObject, null);
                 LocalizedString header = iLoc.T("popupNotEnoughEnergyTitle");
                 LocalizedString body = iLoc.T("popupNotEnoughEnergyBody");
                 ScreenManager.Instance.CreatePopup(header, body, true, refillBtn, cancelBtn);
@@ -539,8 +539,8 @@ public class LiveEventScreenScript : MonoBehaviour
             else if (UserDataManager.Instance._activeMission.lockedreqs && !CanDoMission(UserDataManager.Instance._activeMission))
             {
                 canDoMission = false;
-                PopupButton upgradeNowBtn = new PopupButton("UPGRADE NOW", gameObject, "OnUpgradeButtonClicked", default(Color));
-                PopupButton cancelBtn = new PopupButton("CANCEL", gameObject, null, default(Color));
+                PopupButton upgradeNowBtn = new PopupButton("UPGRADE NOW", gameObject, "OnUpgradeButtonClicked");
+                PopupButton cancelBtn = new PopupButton("CANCEL", gameObject, null);
                 LocalizedString header = iLoc.T("popupCantRaceTitle");
                 LocalizedString body = iLoc.T("popupCantRaceBody");
                 ScreenManager.Instance.CreatePopup(header, body, true, upgradeNowBtn, cancelBtn);
@@ -548,8 +548,8 @@ public class LiveEventScreenScript : MonoBehaviour
             else if (!CanDoMission(UserDataManager.Instance._activeMission))
             {
                 canDoMission = false;
-                PopupButton doMissionBtn = new PopupButton("PLAY ANYWAY", gameObject, "DoActiveMission", default(Color));
-                PopupButton upgradeBtn = new PopupButton("UPGRADE", gameObject, "OnUpgradeButtonClicked", default(Color));
+                PopupButton doMissionBtn = new PopupButton("PLAY ANYWAY", gameObject, "DoActiveMission");
+                PopupButton upgradeBtn = new PopupButton("UPGRADE", gameObject, "OnUpgradeButtonClicked");
                 LocalizedString header = iLoc.T("popupNotPreparedTitle");
                 LocalizedString body = iLoc.T("popupNotPreparedBody");
                 ScreenManager.Instance.CreatePopup(header, body, true, doMissionBtn, upgradeBtn);
@@ -580,7 +580,7 @@ public class LiveEventScreenScript : MonoBehaviour
 
     private void OnEnergyRefillSuccess(StoreItem storeItem)
     {
-        PopupButton okBtn = new PopupButton("OK", gameObject, null, default(Color));
+        PopupButton okBtn = new PopupButton("OK", gameObject, null);
         ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupEnergyRefilled"), okBtn);    
         ResourceManager.Instance.RefillEnergy(ResourceManager.Category.IAP, "energyRefill");
         HUDScript.Instance.DoHUDUpdate();
@@ -589,7 +589,7 @@ public class LiveEventScreenScript : MonoBehaviour
 
     private void OnEnergyRefillFailure(string reason)
     {
-        PopupButton okBtn = new PopupButton("OK", gameObject, null, default(Color));
+        PopupButton okBtn = new PopupButton("OK", gameObject, null);
         ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupEnergyRefillFail") + reason, okBtn);    
         _allowInput = true;
     }
@@ -1050,7 +1050,7 @@ public class LiveEventScreenScript : MonoBehaviour
         {
             Helpers.instance._upgradeDeepLink = upgrade.name;
 
-            PopupButton btn = new PopupButton("GO NOW", gameObject, "OnGoToUpgrade", default(Color));
+            PopupButton btn = new PopupButton("GO NOW", gameObject, "OnGoToUpgrade");
             if (ScreenManager.Instance != null)
             {
                 string upgradeName = upgrade.name;
@@ -1077,7 +1077,7 @@ public class LiveEventScreenScript : MonoBehaviour
             // region; either way it is marked as seen so it shows only once.
             if (RegionDataManager.Instance.CUR_VIEWING_REGION != RegionDataManager.Instance.MAX_REGIONS)
             {
-                PopupButton btn = new PopupButton("LET'S GO!", gameObject, "OnNewRegionUnlocked", default(Color));
+                PopupButton btn = new PopupButton("LET'S GO!", gameObject, "OnNewRegionUnlocked");
                 LocalizedString header = iLoc.T("tutRegionDefeatedTitle");
                 LocalizedString body = iLoc.T("tutRegionDefeatedBody");
                 ScreenManager.Instance.CreateFTUEPopup(header, body, btn, false, false);
@@ -1085,7 +1085,7 @@ public class LiveEventScreenScript : MonoBehaviour
             // We just finished the game!!
             else
             {
-                PopupButton btn = new PopupButton("OKAY!", gameObject, null, default(Color));
+                PopupButton btn = new PopupButton("OKAY!", gameObject, null);
                 LocalizedString header = iLoc.T("tutGameDefeatedTitle");
                 LocalizedString body = iLoc.T("tutGameDefeatedBody");
                 ScreenManager.Instance.CreateFTUEPopup(header, body, btn, false, false);
@@ -1105,7 +1105,7 @@ public class LiveEventScreenScript : MonoBehaviour
                     // Bring to training if foal is training
                     LocalizedString header = iLoc.T("lblFoalNotReady");
                     LocalizedString body = iLoc.T("lblFoalNotReadyYet");
-                    PopupButton btn = new PopupButton("OKAY!", gameObject, "OnGoToFoalTraining", default(Color));
+                    PopupButton btn = new PopupButton("OKAY!", gameObject, "OnGoToFoalTraining");
                     ScreenManager.Instance.CreateFTUEPopup(header, body, btn, true, false);
                 }
                 else if (curHorse.lifeStage == Horse.LifeStage.NONE)
@@ -1113,7 +1113,7 @@ public class LiveEventScreenScript : MonoBehaviour
                     // Bring to breeding if you don't have a horse
                     LocalizedString header = iLoc.T("lblFoalNewHorseNeeded");
                     LocalizedString body = iLoc.T("lblNoHorseInTier", new iLocHash("tier", RegionDataManager.Instance.CUR_VIEWING_REGION.ToString()));
-                    PopupButton btn = new PopupButton("OKAY!", gameObject, "OnGoToBreeding", default(Color));
+                    PopupButton btn = new PopupButton("OKAY!", gameObject, "OnGoToBreeding");
                     ScreenManager.Instance.CreateFTUEPopup(header, body, btn, true, false);
                 }
                 else if (curHorse.lifeStage == Horse.LifeStage.ADULT)
@@ -1125,7 +1125,7 @@ public class LiveEventScreenScript : MonoBehaviour
                         // Congrats - this is your first time breeding
                         LocalizedString header = iLoc.T("lblFoalNewTier");
                         LocalizedString body = iLoc.T("lblHorseReadyNewTier", new iLocHash("horse", curHorse.name));
-                        PopupButton btn = new PopupButton("OKAY!", gameObject, null, default(Color));
+                        PopupButton btn = new PopupButton("OKAY!", gameObject, null);
                         ScreenManager.Instance.CreateFTUEPopup(header, body, btn, true, false);
                         RegionDataManager.Instance.SetHasSeenRegionBreedingPopup(RegionDataManager.Instance.CUR_VIEWING_REGION);
                     }
@@ -1135,7 +1135,7 @@ public class LiveEventScreenScript : MonoBehaviour
                     {
                         LocalizedString header = iLoc.T("CHAMPIONSHIP SERIES");
                         LocalizedString body = iLoc.T("championshipUnlocked");
-                        PopupButton btn = new PopupButton("OKAY!", gameObject, null, default(Color));
+                        PopupButton btn = new PopupButton("OKAY!", gameObject, null);
                         ScreenManager.Instance.CreateFTUEPopup(header, body, btn, true, false);
                         RegionDataManager.Instance.SetHasSeenChampionshipUnlockedPopup(RegionDataManager.Instance.CUR_VIEWING_REGION);
                     }

@@ -43,10 +43,10 @@ public class MyBarnScreenScript : MonoBehaviour
         if (curRegion == 10)
         {
             // Region 10 is the last tier, so this returns before nextTier could become 11.
-            PopupButton btn1 = new PopupButton((LocalizationKey)"OKAY", this.gameObject);
+            PopupButton btn1 = new PopupButton("OKAY", this.gameObject);
             message = "No new horses available at the end of the game.";
-            ScreenManager.Instance.CreateFTUEPopup(iLoc.T((LocalizationKey)"INFORMATION"),
-                 iLoc.T((LocalizationKey)"popupBreedingNotAvailable") + " " + message, btn1);
+            ScreenManager.Instance.CreateFTUEPopup(iLoc.T("INFORMATION"),
+                 iLoc.T("popupBreedingNotAvailable") + " " + message, btn1);
             return;
         }
         
@@ -69,7 +69,7 @@ public class MyBarnScreenScript : MonoBehaviour
 		else
 		{
 			// Show horse breeding popup
-   			PopupButton btn1 = new PopupButton((LocalizationKey)"OKAY", this.gameObject);
+   			PopupButton btn1 = new PopupButton("OKAY", this.gameObject);
    			
    			// Get message
    			if (nextTierHorse.lifeStage == Horse.LifeStage.BABY)
@@ -83,8 +83,8 @@ public class MyBarnScreenScript : MonoBehaviour
 				message = "You have already bred a tier " + nextTier + " horse.";
 			}
             
-            ScreenManager.Instance.CreateFTUEPopup(iLoc.T((LocalizationKey)"INFORMATION"),
-                 iLoc.T((LocalizationKey)"popupBreedingNotAvailable") + " " + message, btn1);
+            ScreenManager.Instance.CreateFTUEPopup(iLoc.T("INFORMATION"),
+                 iLoc.T("popupBreedingNotAvailable") + " " + message, btn1);
 		}   	
     }
     
