@@ -351,8 +351,8 @@ public class FTUEManager : MonoBehaviour
     {
         PopupButton continueButton = new PopupButton("OKAY", this.gameObject, "OnBreedingPopupClosed");
 
-        var breedingHeaderText = iLoc.T("lblBreeding", null);
-        var breedingBodyText = iLoc.T("lblBreedingInfo", null);
+        var breedingHeaderText = iLoc.T("lblBreeding");
+        var breedingBodyText = iLoc.T("lblBreedingInfo");
 
         ScreenManager.Instance.CreateFTUEPopup(breedingHeaderText, breedingBodyText, continueButton, true);
     }
@@ -375,7 +375,7 @@ public class FTUEManager : MonoBehaviour
             PopupButton rateButton = new PopupButton("rateUs5Stars", this.gameObject, "OnShowRateChooseToRate");
             PopupButton feedbackButton = new PopupButton("rateUs14Stars", this.gameObject, "OnShowRateChooseToSendFeedback");
 
-            ScreenManager.Instance.CreatePopup(iLoc.T("rateUsTitle", null), iLoc.T("rateUsBody", null), true, rateButton, feedbackButton);
+            ScreenManager.Instance.CreatePopup(iLoc.T("rateUsTitle"), iLoc.T("rateUsBody"), true, rateButton, feedbackButton);
         }
     }
 
@@ -389,7 +389,7 @@ public class FTUEManager : MonoBehaviour
     {
         Logger.Debug("OnShowRateChooseToSendFeedback");
 
-        string emailContent = String.Concat("<br/><br/><br/>-----------------------------------------<br/>", (string)iLoc.T("emailFiveStarFeedbackHeader", null),
+        string emailContent = String.Concat("<br/><br/><br/>-----------------------------------------<br/>", (string)iLoc.T("emailFiveStarFeedbackHeader"),
             "<br/>Device: ", SystemInfo.deviceModel,
             "<br/>Device OS: ", SystemInfo.operatingSystem,
             "<br/>User ID: ", AWSManager.Instance.GetCognitoId(),
@@ -399,7 +399,7 @@ public class FTUEManager : MonoBehaviour
             "<br/>Low performance check: ", Application.genuine.ToString().ToUpper(),
             "<br/><br/>");
 
-        TTNativeUtils.Instance.Email("Photo Finish Feedback", emailContent, (Texture2D)null);
+        TTNativeUtils.Instance.Email("Photo Finish Feedback", emailContent);
     }
 
     public void ShowInviteFriendsPopup()
