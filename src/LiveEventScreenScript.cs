@@ -234,8 +234,8 @@ public class LiveEventScreenScript : MonoBehaviour
                 LiveEventButton01.SetLocked(false);
                 LiveEventButton02.SetLocked(false);
                 LiveEventButton03.SetLocked(false);
-                LiveEventButton01.SetProgress((string)iLoc.T("complete"));
-                LiveEventButton02.SetProgress((string)iLoc.T("complete"));
+                LiveEventButton01.SetProgress(iLoc.T("complete"));
+                LiveEventButton02.SetProgress(iLoc.T("complete"));
                 LiveEventButton01.SetComplete(true);
                 LiveEventButton02.SetComplete(true);
                 // The label counts the current race within the track, so index 51 reads "1/25"
@@ -253,10 +253,10 @@ public class LiveEventScreenScript : MonoBehaviour
                 LiveEventButton01.SetLocked(false);
                 LiveEventButton02.SetLocked(false);
                 LiveEventButton03.SetLocked(true);
-                LiveEventButton01.SetProgress((string)iLoc.T("complete"));
+                LiveEventButton01.SetProgress(iLoc.T("complete"));
                 LiveEventButton01.SetComplete(true);
                 LiveEventButton02.SetProgress((activeMissionNumber - 25) + "/" + 25);
-                LiveEventButton03.SetProgress((string)iLoc.T("LOCKED"));
+                LiveEventButton03.SetProgress(iLoc.T("LOCKED"));
                 // Track two covers indexes 26 to 50; index 26 gives an empty meter and index 38
                 // gives 12/25, about 329 of 686 pixels.
                 meterScale = (activeMissionNumber - 26f) / 25f;
@@ -269,8 +269,8 @@ public class LiveEventScreenScript : MonoBehaviour
                 LiveEventButton02.SetLocked(true);
                 LiveEventButton03.SetLocked(true);
                 LiveEventButton01.SetProgress(activeMissionNumber + "/" + 25);
-                LiveEventButton02.SetProgress((string)iLoc.T("LOCKED"));
-                LiveEventButton03.SetProgress((string)iLoc.T("LOCKED"));
+                LiveEventButton02.SetProgress(iLoc.T("LOCKED"));
+                LiveEventButton03.SetProgress(iLoc.T("LOCKED"));
                 // Track one covers indexes 1 to 25, and the meter shows races already run rather
                 // than the current one; index 1 gives width 0 and index 25 gives 24/25, about 659
                 // pixels.
@@ -632,7 +632,7 @@ public class LiveEventScreenScript : MonoBehaviour
             int localEnergyIndex = PlayerPrefs.GetInt(PlayerPrefKeys.CurLocalEnergyNotifIndex);
             // The delay is 600 seconds for each missing point below 10, so energy 7 schedules the
             // notification 1800 seconds ahead.
-            NotificationManager.Notification newNotif = NotificationManager.Instance.ScheduleLocalNotif(60 * (10 - UserDataManager.Instance.userData.energy) * 10, (string)iLoc.T("notifRested"), NotificationManager.NotifType.ENERGY_RECHARGE, true);
+            NotificationManager.Notification newNotif = NotificationManager.Instance.ScheduleLocalNotif(60 * (10 - UserDataManager.Instance.userData.energy) * 10, iLoc.T("notifRested"), NotificationManager.NotifType.ENERGY_RECHARGE, true);
 
             // Remove existing datetime local notifs if they exist and we've got a new one
             if (newNotif != null && newNotif.id > localEnergyIndex)
@@ -707,7 +707,7 @@ public class LiveEventScreenScript : MonoBehaviour
             UpdateRaceType();
             UpdateReqIcons();
 
-            EventHeaderLabel.text = (string)TimedSeasonManager.GetSeasonName(0);
+            EventHeaderLabel.text = TimedSeasonManager.GetSeasonName(0);
             EventRewardAmountLabel.text = (string)iLoc.T("REWARD") + ":  ";
             EventRewardAmountLabel.text += UserDataManager.Instance._activeMission.reward.ToString("#,###");
             CurrencyIconSprite.SetIconFromCollectibleType(UserDataManager.Instance._activeMission.currency);
@@ -769,7 +769,7 @@ public class LiveEventScreenScript : MonoBehaviour
 
         if (RegionDataManager.Instance.GetIsRegionLocked(RegionDataManager.Instance.CUR_VIEWING_REGION))
         {
-            HorseNameLabel.text = (string)iLoc.T("TIERLOCKED");
+            HorseNameLabel.text = iLoc.T("TIERLOCKED");
             HorseIcon.SetLockedHorse();
         }
         else if (h.lifeStage != Horse.LifeStage.ADULT)
@@ -892,19 +892,19 @@ public class LiveEventScreenScript : MonoBehaviour
         switch(btnName.name)
         {
             case("1_Speed"):
-            className = (string)iLoc.T("SPEED");
+            className = iLoc.T("SPEED");
                 value = missionInFocus.req_attr1;
                 break;
             case("2_Acceleration"):
-                className = (string)iLoc.T("ACCELERATION");
+                className = iLoc.T("ACCELERATION");
                 value = missionInFocus.req_attr2;
                 break;
             case("3_Stamina"):
-                className = (string)iLoc.T("STAMINA");
+                className = iLoc.T("STAMINA");
                 value = missionInFocus.req_attr3;
                 break;
             case("4_Finish"):
-                className = (string)iLoc.T("FINISH");
+                className = iLoc.T("FINISH");
                 value = missionInFocus.req_attr4;
                 break;
         }
@@ -913,10 +913,10 @@ public class LiveEventScreenScript : MonoBehaviour
             "attr_name", className,
             "attr_value", value.ToString()
         );
-        string str = (string)iLoc.T("missionRecommendedText", dict);
+        string str = iLoc.T("missionRecommendedText", dict);
         if (UserDataManager.Instance._activeMission.lockedreqs)
         {
-            str = (string)iLoc.T("missionRequirementText", dict);
+            str = iLoc.T("missionRequirementText", dict);
         }
         return str;
     }
@@ -1054,7 +1054,7 @@ public class LiveEventScreenScript : MonoBehaviour
             if (ScreenManager.Instance != null)
             {
                 string upgradeName = upgrade.name;
-                LocalizedString str = iLoc.T("upgradeAvailablePrompt", new iLocHash("upgrade", (string)iLoc.T(upgradeName)));
+                LocalizedString str = iLoc.T("upgradeAvailablePrompt", new iLocHash("upgrade", iLoc.T(upgradeName)));
                 ScreenManager.Instance.CreateFTUEPopup("UPGRADE NOW", str, btn, true, false);
             }
         }
@@ -1220,7 +1220,7 @@ public class LiveEventScreenScript : MonoBehaviour
             _elapsed = 0f;
 
             string timeString = UIUtils.GetLongerTimeStringFromSecs((int)TimedSeasonManager.TimeRemainingUntilEventExpiration().TotalSeconds);
-            ScreenOneTitle.text = (string)iLoc.T("lblLiveEventHeaderInfo", new iLocHash("time", timeString));
+            ScreenOneTitle.text = iLoc.T("lblLiveEventHeaderInfo", new iLocHash("time", timeString));
         }
     }
 
