@@ -12,7 +12,7 @@ public class AgeSelectionScreenScript : MonoBehaviour {
 	void Start () {
 		// The template label supplies 13, so the list runs from 13 to 99.
 		for( int i = 14; i < 100; ++i ) {
-			GameObject newGuy = Instantiate( templateThirteen.gameObject ) as GameObject;
+			GameObject newGuy = Instantiate( templateThirteen.gameObject );
 			// The object name holds the age, read back on Continue and by the lookup of "21".
 			newGuy.name = i.ToString();
 			newGuy.transform.parent = ScrollGrid.transform;

@@ -59,7 +59,7 @@ public class LoadingScreenScript : MonoBehaviour {
 		string assetPath = "Prefabs/" + prefix + "0" + tip;
         GameObject loadingBg = RenmeTec.AssetLoader.Load<GameObject>(assetPath);
         if(loadingBg != null) {
-            GameObject loadingBg_16x9 = (GameObject)Instantiate(loadingBg);
+            GameObject loadingBg_16x9 = Instantiate(loadingBg);
             loadingBg_16x9.transform.SetParent(transform);
             TTUtils.ResetToZero(loadingBg_16x9.transform);
             // The index only advances when the background prefab loaded, so a missing prefab

@@ -29,7 +29,7 @@ public class MagazineCoverScreenScript : MonoBehaviour  {
     }
 
     void LoadIn3DFoal() {
-        _Foal3D = (GameObject)Object.Instantiate(RenmeTec.AssetLoader.Load<GameObject>("Prefabs/Foal3DUI"));
+        _Foal3D = Object.Instantiate(RenmeTec.AssetLoader.Load<GameObject>("Prefabs/Foal3DUI"));
         _Foal3D.transform.SetParent(this.transform);
         // The prefab is built at unit size; 355 scales it up to fit under this UI transform.
         _Foal3D.transform.localScale = new Vector3(355f, 355f, 355f);

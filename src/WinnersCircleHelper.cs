@@ -44,7 +44,7 @@ public class WinnersCircleHelper : MonoBehaviour {
 		
 		// Instantiate receives the loaded prefab directly, so a failed load fails here, before the
 		// null check below runs.
-		GameObject horseObj = (GameObject)GameObject.Instantiate(RenmeTec.AssetLoader.Load<GameObject>("Prefabs/HorseWithBlanket"));
+		GameObject horseObj = GameObject.Instantiate(RenmeTec.AssetLoader.Load<GameObject>("Prefabs/HorseWithBlanket"));
 		if (horseObj != null) {
 			
 			HorseTextureHelper texHelper = horseObj.GetComponent<HorseTextureHelper>();
@@ -126,7 +126,7 @@ public class WinnersCircleHelper : MonoBehaviour {
 	private void LoadTrophyFromPath(string path) {
 		// The path is "Prefabs/Trophies/" plus the name given, e.g.
 		// "Prefabs/Trophies/Trophy_Major_Prefab".
-		GameObject trophy = (GameObject)GameObject.Instantiate(RenmeTec.AssetLoader.Load<GameObject>("Prefabs/Trophies/" + path));
+		GameObject trophy = GameObject.Instantiate(RenmeTec.AssetLoader.Load<GameObject>("Prefabs/Trophies/" + path));
 		trophy.transform.SetParent(TrophyParent);
 		// The trophy is reset after parenting, so zero refers to TrophyParent's space.
 		TTUtils.ResetToZero(trophy.transform);
