@@ -191,8 +191,7 @@ public class FTUEManager : MonoBehaviour
 
     public bool HasLearnedStartMechanic()
     {
-        bool learned = UserDataManager.Instance.userData.learnedStartMechanic;
-        return learned;
+        return UserDataManager.Instance.userData.learnedStartMechanic;
     }
 
     public void SetHasLearnedStartMechanic()
@@ -202,8 +201,7 @@ public class FTUEManager : MonoBehaviour
 
     public bool HasLearnedWhipMechanic()
     {
-        bool learned = UserDataManager.Instance.userData.learnedWhipMechanic;
-        return learned;
+        return UserDataManager.Instance.userData.learnedWhipMechanic;
     }
 
     public void SetHasLearnedWhipMechanic()
@@ -422,8 +420,7 @@ public class FTUEManager : MonoBehaviour
 
     public float GetDynamicDifficultyFudge()
     {
-        float currentFudge = UserDataManager.Instance.userData.dynamicDifficultyFudge;
-        return currentFudge;
+        return UserDataManager.Instance.userData.dynamicDifficultyFudge;
     }
 
     /// <summary>
