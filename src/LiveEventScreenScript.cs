@@ -66,8 +66,8 @@ public class LiveEventScreenScript : MonoBehaviour
 
     void Awake()
     {
-        RegionDataManager.Instance.ChangeCurRegion(101);
-		RegionDataManager.Instance.ChangeCurViewingRegion(101);
+        RegionDataManager.Instance.ChangeCurRegion(RegionDataManager.LIVE_EVENT_REGION);
+		RegionDataManager.Instance.ChangeCurViewingRegion(RegionDataManager.LIVE_EVENT_REGION);
 		
 		ScreenManager.Instance.SetBackgroundVisibility(true, BackgroundManager.Backgrounds.WINNERS_CIRCLE);
 		
@@ -240,11 +240,11 @@ public class LiveEventScreenScript : MonoBehaviour
                 LiveEventButton02.SetComplete(true);
                 // The label counts the current race within the track, so index 51 reads "1/25"
                 // while the meter above it is still empty.
-                LiveEventButton03.SetProgress((activeMissionNumber - 50) + "/" + 25);
+                LiveEventButton03.SetProgress((activeMissionNumber - 50) + "/" + TimedSeasonManager.RACES_PER_TRACK);
                 // Track three starts at mission index 51, so the meter is empty on its first race:
                 // index 51 gives 0/25 of the width and index 75 gives 24/25, about 659 of 686
                 // pixels.
-                meterScale = (activeMissionNumber - 51f) / 25f;
+                meterScale = (activeMissionNumber - 51f) / TimedSeasonManager.RACES_PER_TRACK;
                 LiveEventButton03.SetActiveEvent();
                 closestRaceButton = LiveEventButton03;
             }
@@ -255,11 +255,11 @@ public class LiveEventScreenScript : MonoBehaviour
                 LiveEventButton03.SetLocked(true);
                 LiveEventButton01.SetProgress(iLoc.T("complete"));
                 LiveEventButton01.SetComplete(true);
-                LiveEventButton02.SetProgress((activeMissionNumber - 25) + "/" + 25);
+                LiveEventButton02.SetProgress((activeMissionNumber - 25) + "/" + TimedSeasonManager.RACES_PER_TRACK);
                 LiveEventButton03.SetProgress(iLoc.T("LOCKED"));
                 // Track two covers indexes 26 to 50; index 26 gives an empty meter and index 38
                 // gives 12/25, about 329 of 686 pixels.
-                meterScale = (activeMissionNumber - 26f) / 25f;
+                meterScale = (activeMissionNumber - 26f) / TimedSeasonManager.RACES_PER_TRACK;
                 LiveEventButton02.SetActiveEvent();
                 closestRaceButton = LiveEventButton02;
             }
@@ -268,13 +268,13 @@ public class LiveEventScreenScript : MonoBehaviour
                 LiveEventButton01.SetLocked(false);
                 LiveEventButton02.SetLocked(true);
                 LiveEventButton03.SetLocked(true);
-                LiveEventButton01.SetProgress(activeMissionNumber + "/" + 25);
+                LiveEventButton01.SetProgress(activeMissionNumber + "/" + TimedSeasonManager.RACES_PER_TRACK);
                 LiveEventButton02.SetProgress(iLoc.T("LOCKED"));
                 LiveEventButton03.SetProgress(iLoc.T("LOCKED"));
                 // Track one covers indexes 1 to 25, and the meter shows races already run rather
                 // than the current one; index 1 gives width 0 and index 25 gives 24/25, about 659
                 // pixels.
-                meterScale = (activeMissionNumber - 1f) / 25f;
+                meterScale = (activeMissionNumber - 1f) / TimedSeasonManager.RACES_PER_TRACK;
                 LiveEventButton01.SetActiveEvent();
                 closestRaceButton = LiveEventButton01;
             }
@@ -326,14 +326,14 @@ public class LiveEventScreenScript : MonoBehaviour
         int curRace = 1;
         int destroyedRaceNum = RegionDataManager.Instance.GetCurSeasonalMission().idx;
         // If we're on a subsequent track, adjust artificially so that the boxes are placed correctly
-        curRace += Mathf.FloorToInt((destroyedRaceNum - 1) / 25);
+        curRace += Mathf.FloorToInt((destroyedRaceNum - 1) / TimedSeasonManager.RACES_PER_TRACK);
 
         List<int> mysteryBoxIndexes = TimedSeasonManager.GetRaceIndexesWithMysteryBoxes();
 
         foreach (int raceIndex in mysteryBoxIndexes)
         {
             // Is this index a part of our current track?
-            if (raceIndex > (curRace - 1) * 25 && raceIndex < curRace * 25)
+            if (raceIndex > (curRace - 1) * TimedSeasonManager.RACES_PER_TRACK && raceIndex < curRace * TimedSeasonManager.RACES_PER_TRACK)
             {
                 GameObject raceMarker = Instantiate(MysteryBoxPrizeMarker);
 				raceMarker.transform.parent = MysteryBoxPrizeMarkerMountTransform.transform;
@@ -343,7 +343,7 @@ public class LiveEventScreenScript : MonoBehaviour
                 Vector3 basePos = raceMarker.transform.localPosition;
                 // This is the box's race number within the track, for example raceIndex 30 on
                 // track 2 gives 5, placed at 5/25 of 686, about 137 pixels from the meter origin.
-                int subtraction = raceIndex - ((curRace - 1) * 25);
+                int subtraction = raceIndex - ((curRace - 1) * TimedSeasonManager.RACES_PER_TRACK);
                 raceMarker.transform.localPosition = new Vector3((subtraction / 25f) * _meterWidth, basePos.y, basePos.z);
                 MysteryBoxPrizeMarkerComponent markerComponent = raceMarker.GetComponent<MysteryBoxPrizeMarkerComponent>();
 
@@ -626,13 +626,13 @@ public class LiveEventScreenScript : MonoBehaviour
         // "R101L7".
         ResourceManager.Instance.DeductEnergy(UserDataManager.Instance._activeMission.energycost, ResourceManager.Category.RaceCost, "R" + UserDataManager.Instance._activeMission.region + "L" + UserDataManager.Instance._activeMission.idx);
 
-        if (UserDataManager.Instance.userData.energy < 10)
+        if (UserDataManager.Instance.userData.energy < ResourceManager.MAX_ENERGY)
         {
             // Show the time until energy is full local notif
             int localEnergyIndex = PlayerPrefs.GetInt(PlayerPrefKeys.CurLocalEnergyNotifIndex);
             // The delay is 600 seconds for each missing point below 10, so energy 7 schedules the
             // notification 1800 seconds ahead.
-            NotificationManager.Notification newNotif = NotificationManager.Instance.ScheduleLocalNotif(60 * (10 - UserDataManager.Instance.userData.energy) * 10, iLoc.T("notifRested"), NotificationManager.NotifType.ENERGY_RECHARGE, true);
+            NotificationManager.Notification newNotif = NotificationManager.Instance.ScheduleLocalNotif(60 * (ResourceManager.MAX_ENERGY - UserDataManager.Instance.userData.energy) * 10, iLoc.T("notifRested"), NotificationManager.NotifType.ENERGY_RECHARGE, true);
 
             // Remove existing datetime local notifs if they exist and we've got a new one
             if (newNotif != null && newNotif.id > localEnergyIndex)

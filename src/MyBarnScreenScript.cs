@@ -40,7 +40,7 @@ public class MyBarnScreenScript : MonoBehaviour
         string message = string.Empty;
 
         // If we're the last tier, we can't breed anymore
-        if (curRegion == 10)
+        if (curRegion == RegionDataManager.Instance.MAX_REGIONS)
         {
             // Region 10 is the last tier, so this returns before nextTier could become 11.
             PopupButton btn1 = new PopupButton("OKAY", this.gameObject);
