@@ -212,7 +212,7 @@ public class FTUEManager : MonoBehaviour
     void ShowInitialPopup()
     {
         //award first horse achievement
-        AchievementManager.Instance.SetAchievementComplete("ach_firsthorse");
+        AchievementManager.Instance.SetAchievementComplete(AchievementManager.ACH_FIRST_HORSE);
 
         // The button targets a method by name on this GameObject, so renaming OnInitialPopupClosed
         // breaks the popup callback without a compile error.
