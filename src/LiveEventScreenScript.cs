@@ -323,17 +323,17 @@ public class LiveEventScreenScript : MonoBehaviour
 
         MysteryBoxList = new List<GameObject>();
 
-        int curRace = 1;
-        int destroyedRaceNum = RegionDataManager.Instance.GetCurSeasonalMission().idx;
+        int curTrack = 1;
+        int curRaceNum = RegionDataManager.Instance.GetCurSeasonalMission().idx;
         // If we're on a subsequent track, adjust artificially so that the boxes are placed correctly
-        curRace += Mathf.FloorToInt((destroyedRaceNum - 1) / TimedSeasonManager.RACES_PER_TRACK);
+        curTrack += Mathf.FloorToInt((curRaceNum - 1) / TimedSeasonManager.RACES_PER_TRACK);
 
         List<int> mysteryBoxIndexes = TimedSeasonManager.GetRaceIndexesWithMysteryBoxes();
 
         foreach (int raceIndex in mysteryBoxIndexes)
         {
             // Is this index a part of our current track?
-            if (raceIndex > (curRace - 1) * TimedSeasonManager.RACES_PER_TRACK && raceIndex < curRace * TimedSeasonManager.RACES_PER_TRACK)
+            if (raceIndex > (curTrack - 1) * TimedSeasonManager.RACES_PER_TRACK && raceIndex < curTrack * TimedSeasonManager.RACES_PER_TRACK)
             {
                 GameObject raceMarker = Instantiate(MysteryBoxPrizeMarker);
 				raceMarker.transform.parent = MysteryBoxPrizeMarkerMountTransform.transform;
@@ -343,8 +343,8 @@ public class LiveEventScreenScript : MonoBehaviour
                 Vector3 basePos = raceMarker.transform.localPosition;
                 // This is the box's race number within the track, for example raceIndex 30 on
                 // track 2 gives 5, placed at 5/25 of 686, about 137 pixels from the meter origin.
-                int subtraction = raceIndex - ((curRace - 1) * TimedSeasonManager.RACES_PER_TRACK);
-                raceMarker.transform.localPosition = new Vector3((subtraction / 25f) * _meterWidth, basePos.y, basePos.z);
+                int raceInTrack = raceIndex - ((curTrack - 1) * TimedSeasonManager.RACES_PER_TRACK);
+                raceMarker.transform.localPosition = new Vector3((raceInTrack / 25f) * _meterWidth, basePos.y, basePos.z);
                 MysteryBoxPrizeMarkerComponent markerComponent = raceMarker.GetComponent<MysteryBoxPrizeMarkerComponent>();
 
                 MysteryBoxList.Add(raceMarker);
@@ -355,7 +355,7 @@ public class LiveEventScreenScript : MonoBehaviour
 
                     // Have we already collected the prize or not reached that race yet?
                     if (UserDataManager.Instance.userData.claimedLiveEventAwards.Contains(raceIndex.ToString())
-                        || destroyedRaceNum <= raceIndex)
+                        || curRaceNum <= raceIndex)
                     {
                         showPulsate = false;
                     }
@@ -371,7 +371,7 @@ public class LiveEventScreenScript : MonoBehaviour
                     {
                         collected = true;
                     }
-                    markerComponent.SetData(raceIndex, showPulsate, OnMysteryBoxPrizeTapped, collected, subtraction);
+                    markerComponent.SetData(raceIndex, showPulsate, OnMysteryBoxPrizeTapped, collected, raceInTrack);
                 }
             }
         }
