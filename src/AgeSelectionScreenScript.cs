@@ -27,9 +27,9 @@ public class AgeSelectionScreenScript : MonoBehaviour {
 	
 	void InitialCenter() {
 		// Finds by name across the whole scene, so any other object named "21" could be picked.
-		GameObject thirthOne = GameObject.Find( "21" );
-		if( thirthOne != null ) {
-			Centerer.CenterOn( thirthOne.transform );
+		GameObject twentyOne = GameObject.Find( "21" );
+		if( twentyOne != null ) {
+			Centerer.CenterOn( twentyOne.transform );
 		}
 	}
 	

@@ -35,21 +35,21 @@ public class MagazineCoverScreenScript : MonoBehaviour  {
         _Foal3D.transform.localScale = new Vector3(355f, 355f, 355f);
 
         GameObject _HorseObj = _Foal3D.transform.FindChild("AlmostGrownUpFoal").gameObject;
-        HorseAnimationHelper _Helper = _HorseObj.GetComponent<HorseAnimationHelper>();
+        HorseAnimationHelper _AnimationHelper = _HorseObj.GetComponent<HorseAnimationHelper>();
         // Frozen idle keeps the foal posed still for the cover shot.
-        _Helper.GoToFrozenIdle();
+        _AnimationHelper.GoToFrozenIdle();
 
         Transform _CameraTransform = _Foal3D.transform.FindChild("3DCAMERA");
         _CameraTransform.transform.localPosition = new Vector3(0.25f, 0.98f, -12.78f);
         _CameraTransform.transform.rotation = Quaternion.identity;
 
-        HorseTextureHelper _Helper2 = _Foal3D.GetComponentInChildren<HorseTextureHelper>();
+        HorseTextureHelper _TextureHelper = _Foal3D.GetComponentInChildren<HorseTextureHelper>();
         // Without a texture helper or a saved foal, the prefab keeps its default textures.
-        if (_Helper2 != null)
+        if (_TextureHelper != null)
         {
             Horse _UserFoal = UserHorseManager.GetFoalIfExists();
             if (_UserFoal != null)
-                _Helper2.SetUserHorseTextures(_UserFoal);
+                _TextureHelper.SetUserHorseTextures(_UserFoal);
         }
     }
 
